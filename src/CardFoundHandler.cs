@@ -2,6 +2,8 @@ using DG.Tweening;
 using DragonBones;
 using UnityEngine;
 
+public delegate void CardFoundEvent(bool paused);
+
 /// <summary>
 /// Overlay that persists across scenes. It plays the card animation named charName, raising
 /// GAME_PAUSED(true) on show and GAME_PAUSED(false) on hide.

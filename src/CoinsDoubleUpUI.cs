@@ -2,6 +2,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
 
+public delegate void CoinsDoubleUpUIEvent(int coins);
+
 public class CoinsDoubleUpUI : PopupBase
 {
     public static event CoinsDoubleUpUIEvent DOUBELED_UP_COINS;

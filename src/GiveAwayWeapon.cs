@@ -2,6 +2,9 @@ using System;
 using DG.Tweening;
 using UnityEngine;
 
+public delegate void GiveAwayWeaponEvent(int count);
+public delegate void GiveAwayWeaponCollectEvent(string paramName, Transform item);
+
 public class GiveAwayWeapon : MonoBehaviour
 {
 

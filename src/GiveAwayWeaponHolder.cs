@@ -4,6 +4,8 @@ using System;
 using System.Collections;
 using UnityEngine;
 
+public delegate void GiveAwayWeaponHolderEvent(Weapon weapon);
+
 [RequireComponent(typeof(Collider2D))]
 public class GiveAwayWeaponHolder : MonoBehaviour
 {
@@ -60,6 +62,9 @@ public class GiveAwayWeaponHolder : MonoBehaviour
         {
             Added(gaw.WeaponInstance);
         }
+        MainChar.GamePotion += OnMainCharacterKilledHandler;
+        MainChar.GameWin += OnMainCharacterKilledHandler;
+        MainChar.GameLose += OnMainCharacterKilledHandler;
 
         tutorial = null;
         tutorial = TutorialHandler.Instance.GetUnfinishedTutorialById(5);

@@ -7,6 +7,8 @@ using UnityEngine.SceneManagement;
 using UnityEngine.Analytics;
 using DG.Tweening;
 
+public delegate void TutorialEvent(bool state);
+
 public class TutorialHandler : MonoBehaviour
 {
 	private static TutorialHandler _instance;

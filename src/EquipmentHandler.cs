@@ -1,0 +1,54 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// The equipped weapon cards. A card's remove button (CardEquipButton.UnEquip) frees the slot
+/// that weapon holds in GameData.shopSelectedItems and hides the card.
+/// </summary>
+public class EquipmentHandler : MonoBehaviour
+{
+    [SerializeField]
+    private List<CardEquipButton> cards;
+
+    private void Awake()
+    {
+        CardEquipButton.UnEquip += OnUnEquipHandler;
+    }
+
+    private void Start()
+    {
+        foreach (CardEquipButton card in cards)
+        {
+            card.Initialize(this);
+        }
+    }
+
+    private void OnUnEquipHandler(string weaponName)
+    {
+        // Read fresh, as DailyBonusUI.Claim does: the weapons may not be loaded yet on the map.
+        WeaponsManager.Instance.ParseData();
+        Weapon weapon = WeaponsManager.Instance.GetWeaponByName(weaponName);
+
+        Dictionary<int, int> slots = GameData.Instance.shopSelectedItems;
+        foreach (int slot in new List<int>(slots.Keys))
+        {
+            if (slots[slot] == weapon.Id)
+            {
+                slots[slot] = -1;
+            }
+        }
+
+        foreach (CardEquipButton card in cards)
+        {
+            if (card.name == weaponName)
+            {
+                card.gameObject.SetActive(false);
+            }
+        }
+    }
+
+    private void OnDestroy()
+    {
+        CardEquipButton.UnEquip -= OnUnEquipHandler;
+    }
+}
