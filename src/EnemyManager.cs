@@ -161,7 +161,8 @@ public class EnemyManager : MonoBehaviour
         var item = giveAwayItems[giveAway - 1];
         var holder = Instantiate(giveAwayHolder, enemy.transform.position, Quaternion.identity);
         holder.transform.SetParent(transform, true);
-        var gaw = Instantiate(item, enemy.transform.position, Quaternion.identity);
+        // at local zero: the holder sets it on its place holder keeping its local position
+        var gaw = Instantiate(item, Vector3.zero, Quaternion.identity);
         gaw.name = item.name;
         gaw.Initialize(item.name, giveAwayCount, holder, hudUI);
         holder.Initialize(gaw, 5);

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -7,7 +8,7 @@ public delegate void HudUIEvent();
 /// <summary>
 /// The in-round HUD: coins and potions, the pause button, and one button per secondary weapon
 /// (named after the weapon, its Text child showing the count). A tap on the field reveals the
-/// give-away under it, or drops the selected weapon there.
+/// give-away under it, or drops the selected weapon there; a collected weapon flies to its button.
 /// </summary>
 public class HudUI : MonoBehaviour
 {
@@ -37,6 +38,7 @@ public class HudUI : MonoBehaviour
     {
         PauseUI.GAME_UN_PAUSED += OnGameUnPausedHandler;
         PauseUI.REPLAY += OnGameUnPausedHandler;
+        GiveAwayWeapon.Collect += OnCollectHandler;
     }
 
     private void OnEnable()
@@ -86,6 +88,14 @@ public class HudUI : MonoBehaviour
     private void OnGameUnPausedHandler()
     {
         paused = false;
+    }
+
+    // a collected weapon flies to its button and goes
+    private void OnCollectHandler(string weaponName, Transform item)
+    {
+        Button button = weaponButtons.Find(b => b.name == weaponName);
+        Vector3 target = button != null ? button.transform.position : item.position;
+        item.DOMove(target, 0.5f).OnComplete(() => Destroy(item.gameObject));
     }
 
     // weapon buttons: each passes its weapon's name
@@ -176,5 +186,6 @@ public class HudUI : MonoBehaviour
     {
         PauseUI.GAME_UN_PAUSED -= OnGameUnPausedHandler;
         PauseUI.REPLAY -= OnGameUnPausedHandler;
+        GiveAwayWeapon.Collect -= OnCollectHandler;
     }
 }
