@@ -6,8 +6,6 @@ namespace UnityEngine.Advertisements
 {
     public enum ShowResult
     {
-        Failed,
-        Skipped,
         Finished
     }
 
@@ -19,11 +17,6 @@ namespace UnityEngine.Advertisements
     public static class Advertisement
     {
         public static bool IsReady()
-        {
-            return true;
-        }
-
-        public static bool IsReady(string placementId)
         {
             return true;
         }

@@ -12,29 +12,23 @@ namespace VoxelBusters.NativePlugins
     public enum eBillingTransactionState
     {
         PURCHASED,
-        FAILED,
-        RESTORED,
-        REFUNDED
+        FAILED
     }
 
     public enum eBillingTransactionVerificationState
     {
-        NOT_CHECKED,
-        SUCCESS,
-        FAILED
+        SUCCESS
     }
 
     public class BillingProduct
     {
-        public BillingProduct(string productIdentifier, string name, string description)
+        public BillingProduct(string productIdentifier, string description)
         {
             ProductIdentifier = productIdentifier;
-            Name = name;
             Description = description;
         }
 
         public string ProductIdentifier { get; private set; }
-        public string Name { get; private set; }
         public string Description { get; private set; }
     }
 
@@ -73,7 +67,7 @@ namespace VoxelBusters.NativePlugins
             {
                 return null;
             }
-            return new BillingProduct(productIdentifier, productIdentifier, productIdentifier);
+            return new BillingProduct(productIdentifier, productIdentifier);
         }
 
         // Answers unpaid: the purchase finishes at once as a failed transaction.

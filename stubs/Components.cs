@@ -10,15 +10,12 @@ namespace UnityEngine
 {
     public class Camera : Behaviour
     {
-        public float orthographicSize = 5f;
-
         /// <summary>The enabled Camera on the first active object tagged "MainCamera".</summary>
         public static Camera main =>
             GameObject.FindGameObjectsWithTag("MainCamera").Select(g => g.GetComponent<Camera>()).FirstOrDefault(c => c is object && c.enabled);
 
         /// <summary>Screen and world coordinates are the same here.</summary>
         public Vector3 ScreenToWorldPoint(Vector3 position) => position;
-        public Vector3 WorldToScreenPoint(Vector3 position) => position;
     }
 
     /// <summary>Colliders are points: only their object's position counts.</summary>
@@ -39,40 +36,26 @@ namespace UnityEngine
 
     public class Collider2D : Behaviour
     {
-        public bool isTrigger;
-        public Rigidbody2D attachedRigidbody => GetComponent<Rigidbody2D>();
     }
 
     public class BoxCollider2D : Collider2D
     {
-        public Vector2 size = Vector2.one;
     }
 
     public class CircleCollider2D : Collider2D
     {
-        public float radius = 0.5f;
     }
 
-    /// <summary>What a collision message receives: the other collider and its object.</summary>
+    /// <summary>What a collision message receives; the engine sends none.</summary>
     public class Collision2D
     {
-        public Collision2D(Collider2D collider)
-        {
-            this.collider = collider;
-        }
-
-        public Collider2D collider { get; }
-        public GameObject gameObject => collider?.gameObject;
-        public Transform transform => collider?.transform;
     }
 
-    /// <summary>The engine moves a simulated, non-kinematic body by velocity each fixed step (no gravity or collisions).</summary>
+    /// <summary>The engine moves a non-kinematic body by velocity each fixed step (no gravity or collisions).</summary>
     public class Rigidbody2D : Component
     {
         public Vector2 velocity;
         public bool isKinematic;
-        public bool simulated = true;
-        public float gravityScale = 1f;
 
         public void WakeUp()
         {
@@ -91,32 +74,26 @@ namespace UnityEngine
         public float length { get; }
     }
 
-    /// <summary>Playback state only. lastOneShot and oneShotCount are stand-in additions for observers.</summary>
+    /// <summary>Playback state only. lastOneShot is a stand-in addition for observers.</summary>
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
         public bool mute;
-        public bool loop;
         public float pitch = 1f;
-        public float volume = 1f;
 
         [field: NonSerialized]
         public bool isPlaying { get; private set; }
         [field: NonSerialized]
         public AudioClip lastOneShot { get; private set; }
-        [field: NonSerialized]
-        public int oneShotCount { get; private set; }
 
         public void Play() => isPlaying = true;
         public void Stop() => isPlaying = false;
-        public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1f);
 
-        public void PlayOneShot(AudioClip clip, float volumeScale)
+        public void PlayOneShot(AudioClip clip)
         {
             if (clip != null)
             {
                 lastOneShot = clip;
-                oneShotCount++;
             }
         }
     }
@@ -132,7 +109,6 @@ namespace UnityEngine
     {
         public Sprite sprite;
         public Color color = Color.white;
-        public bool flipX;
     }
 
     public class MeshRenderer : Renderer
@@ -151,38 +127,30 @@ namespace UnityEngine
     public class TextMesh : Component
     {
         public string text = string.Empty;
-        public Color color = Color.white;
     }
 
-    /// <summary>Keeps the state last played (currentState is a stand-in addition) and the parameters set.</summary>
+    /// <summary>Nothing is animated: playing a state does nothing.</summary>
     public class Animator : Behaviour
     {
-        [NonSerialized]
-        readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
-
-        [field: NonSerialized]
-        public string currentState { get; private set; }
-
-        public void Play(string stateName) => currentState = stateName;
-        public void Play(string stateName, int layer) => currentState = stateName;
-        public void SetTrigger(string name) => parameters[name] = true;
-        public void SetBool(string name, bool value) => parameters[name] = value;
-        public bool GetBool(string name) => parameters.TryGetValue(name, out object value) && value is bool b && b;
+        public void Play(string stateName)
+        {
+        }
     }
 
+    /// <summary>Nothing is emitted: Play and Stop do nothing.</summary>
     public class ParticleSystem : Component
     {
-        [field: NonSerialized]
-        public bool isPlaying { get; private set; }
+        public void Play()
+        {
+        }
 
-        public void Play() => isPlaying = true;
-        public void Stop() => isPlaying = false;
+        public void Stop()
+        {
+        }
     }
 
     public class CanvasGroup : Behaviour
     {
         public float alpha = 1f;
-        public bool interactable = true;
-        public bool blocksRaycasts = true;
     }
 }

@@ -13,23 +13,15 @@ namespace DG.Tweening
     {
         Linear,
         InSine,
-        OutSine,
         InOutSine,
         InCubic,
-        OutCubic,
-        InOutCubic,
-        InExpo,
-        OutExpo,
         InOutExpo,
-        InBack,
-        OutBack,
-        InOutBack
+        OutBack
     }
 
     public enum ScrambleMode
     {
         None,
-        All,
         Numerals
     }
 
@@ -74,11 +66,6 @@ namespace DG.Tweening
             }
             killed = true;
             TweenManager.Remove(this);
-        }
-
-        public bool IsActive()
-        {
-            return !killed;
         }
 
         internal bool TargetDestroyed()
@@ -142,22 +129,15 @@ namespace DG.Tweening
             switch (ease)
             {
                 case Ease.InSine: return 1f - (float)Math.Cos(t * Math.PI / 2);
-                case Ease.OutSine: return (float)Math.Sin(t * Math.PI / 2);
                 case Ease.InOutSine: return (float)(1 - Math.Cos(t * Math.PI)) / 2f;
                 case Ease.InCubic: return t * t * t;
-                case Ease.OutCubic: return 1f - (1f - t) * (1f - t) * (1f - t);
-                case Ease.InOutCubic: return t < 0.5f ? 4f * t * t * t : 1f - (float)Math.Pow(2 - 2 * t, 3) / 2f;
-                case Ease.InExpo: return t <= 0f ? 0f : (float)Math.Pow(2, 10 * t - 10);
-                case Ease.OutExpo: return t >= 1f ? 1f : 1f - (float)Math.Pow(2, -10 * t);
                 case Ease.InOutExpo:
                     if (t <= 0f || t >= 1f)
                     {
                         return t;
                     }
                     return t < 0.5f ? (float)Math.Pow(2, 20 * t - 10) / 2f : (2f - (float)Math.Pow(2, -20 * t + 10)) / 2f;
-                case Ease.InBack: return t * t * ((back + 1f) * t - back);
                 case Ease.OutBack: return 1f + (t - 1f) * (t - 1f) * ((back + 1f) * (t - 1f) + back);
-                case Ease.InOutBack: return t < 0.5f ? 2f * Evaluate(Ease.InBack, 2f * t) / 2f : 0.5f + Evaluate(Ease.OutBack, 2f * t - 1f) / 2f;
                 default: return t;
             }
         }
@@ -360,11 +340,6 @@ namespace DG.Tweening
         }
 
         // Shake: a decaying wobble around the start position that ends back on it.
-        public static Tweener DOShakePosition(this Transform target, float duration, float strength = 1f, int vibrato = 10, float randomness = 90f, bool snapping = false, bool fadeOut = true)
-        {
-            return Shake(target, target, duration, strength, vibrato);
-        }
-
         public static Tweener DOShakePosition(this Camera target, float duration, float strength = 3f, int vibrato = 10, float randomness = 90f, bool fadeOut = true)
         {
             return Shake(target, target.transform, duration, strength, vibrato);

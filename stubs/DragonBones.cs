@@ -10,23 +10,16 @@ namespace DragonBones
 
     public enum AnimationFadeOutMode
     {
-        None,
-        SameLayer,
-        SameGroup,
-        SameLayerAndGroup,
-        All,
-        Single
+        SameLayerAndGroup
     }
 
     public class EventObject
     {
         public const string START = "start";
         public const string LOOP_COMPLETE = "loopComplete";
-        public const string COMPLETE = "complete";
 
         public string type;
         public AnimationState animationState;
-        public Armature armature;
     }
 
     public class AnimationState
@@ -56,11 +49,6 @@ namespace DragonBones
         public string lastAnimationName
         {
             get { return current != null ? current.name : null; }
-        }
-
-        public bool isPlaying
-        {
-            get { return current != null && !current.finished; }
         }
 
         // Replaces the current animation; a null name replays the last one.
@@ -117,7 +105,6 @@ namespace DragonBones
                 }
                 if (done)
                 {
-                    armature.Dispatch(EventObject.COMPLETE, state);
                     return;
                 }
             }
@@ -148,7 +135,7 @@ namespace DragonBones
 
         internal void Dispatch(string type, AnimationState state)
         {
-            component.Dispatch(new EventObject { type = type, animationState = state, armature = this });
+            component.Dispatch(new EventObject { type = type, animationState = state });
         }
     }
 

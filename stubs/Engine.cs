@@ -32,7 +32,6 @@ namespace UnityEngine
             public MonoBehaviour owner;
             public string name;
             public double due;
-            public float repeat;
             public bool cancelled;
         }
 
@@ -41,7 +40,6 @@ namespace UnityEngine
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static readonly List<Timer> timers = new List<Timer>();
         static readonly List<Object> destroyQueue = new List<Object>();
-        static readonly List<KeyValuePair<Object, double>> delayedDestroys = new List<KeyValuePair<Object, double>>();
         static readonly List<AsyncOperation> sceneOps = new List<AsyncOperation>();
         static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
         static List<MonoBehaviour> startQueue = new List<MonoBehaviour>();
@@ -111,7 +109,6 @@ namespace UnityEngine
             endOfFrame.Clear();
             timers.Clear();
             destroyQueue.Clear();
-            delayedDestroys.Clear();
             sceneOps.Clear();
             pendingScene = null;
             inFrame = false;
@@ -168,7 +165,7 @@ namespace UnityEngine
             {
                 foreach (Rigidbody2D body in g.GetComponents<Rigidbody2D>())
                 {
-                    if (!g.destroyed && g.activeInHierarchy && !body.isKinematic && body.simulated)
+                    if (!g.destroyed && g.activeInHierarchy && !body.isKinematic)
                     {
                         g.tr.position = g.tr.position + (Vector3)(body.velocity * Time.deltaTime);
                     }
@@ -197,14 +194,7 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                if (t.repeat > 0f)
-                {
-                    t.due += t.repeat;
-                }
-                else
-                {
-                    t.cancelled = true;
-                }
+                t.cancelled = true;
                 MethodInfo method = FindMessage(t.owner.GetType(), t.name);
                 if (method == null)
                 {
@@ -228,11 +218,6 @@ namespace UnityEngine
                 {
                     Advance(co);
                 }
-            }
-            foreach (KeyValuePair<Object, double> due in delayedDestroys.Where(d => Time.timeD >= d.Value - Epsilon).ToList())
-            {
-                delayedDestroys.Remove(due);
-                Destroy(due.Key, 0f);
             }
             ProcessDestroys();
             if (pendingScene != null)
@@ -426,7 +411,7 @@ namespace UnityEngine
         static RectTransform UseRectTransform(GameObject g)
         {
             Transform old = g.tr;
-            RectTransform rt = new RectTransform { go = g, localPos = old.localPos, localScl = old.localScl, localRot = old.localRot };
+            RectTransform rt = new RectTransform { go = g, localPos = old.localPos, localScl = old.localScl };
             rt.parentT = old.parentT;
             rt.children = old.children;
             rt.children.ForEach(child => child.parentT = rt);
@@ -511,7 +496,7 @@ namespace UnityEngine
         /// [NonSerialized]; game fields when public or [SerializeField]); references into the copied
         /// hierarchy point to the copies. The copy is active when the original's activeSelf is.
         /// </summary>
-        internal static Object Clone(Object original, Transform parent, bool hasPosition, Vector3 position, Quaternion rotation, bool worldPositionStays)
+        internal static Object Clone(Object original, Transform parent, bool hasPosition, Vector3 position)
         {
             if (Object.IsDead(original))
             {
@@ -545,9 +530,8 @@ namespace UnityEngine
             if (hasPosition)
             {
                 rt.position = position;
-                rt.localRot = rotation;
             }
-            else if (rt.parentT is null || worldPositionStays)
+            else if (rt.parentT is null)
             {
                 rt.position = source.tr.position;
             }
@@ -562,7 +546,7 @@ namespace UnityEngine
         static GameObject CloneTree(GameObject source, Transform parent, Dictionary<Object, Object> map, List<GameObject> created)
         {
             Transform t = (Transform)Activator.CreateInstance(source.tr.GetType(), true);
-            GameObject g = new GameObject(source.objectName, t) { tag = source.tag, layer = source.layer, activeSelfField = source.activeSelfField };
+            GameObject g = new GameObject(source.objectName, t) { tag = source.tag, activeSelfField = source.activeSelfField };
             map[source] = g;
             map[source.tr] = t;
             created.Add(g);
@@ -660,7 +644,7 @@ namespace UnityEngine
 
         // ---------------------------------------------------------------- Destroy
 
-        internal static void Destroy(Object obj, float delay)
+        internal static void Destroy(Object obj)
         {
             if (Object.IsDead(obj) || obj.pendingDestroy)
             {
@@ -669,10 +653,6 @@ namespace UnityEngine
             if (obj is Transform)
             {
                 Debug.LogError("Destroying the transform component is not allowed.");
-            }
-            else if (delay > 0f)
-            {
-                delayedDestroys.Add(new KeyValuePair<Object, double>(obj, Time.timeD + delay));
             }
             else
             {
@@ -879,11 +859,11 @@ namespace UnityEngine
 
         // ---------------------------------------------------------------- Invoke
 
-        internal static void AddInvoke(MonoBehaviour owner, string name, float time, float repeat)
+        internal static void AddInvoke(MonoBehaviour owner, string name, float time)
         {
             if (!owner.destroyed)
             {
-                timers.Add(new Timer { owner = owner, name = name, due = Time.timeD + Math.Max(0f, time), repeat = repeat });
+                timers.Add(new Timer { owner = owner, name = name, due = Time.timeD + Math.Max(0f, time) });
             }
         }
 
@@ -894,65 +874,42 @@ namespace UnityEngine
                 t.cancelled = true;
             }
         }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string name) =>
-            timers.Any(t => !t.cancelled && ReferenceEquals(t.owner, owner) && (name == null || t.name == name));
     }
 
     public static class Time
     {
         static readonly double FrameSeconds = (double)(decimal)Engine.FrameTime;
-        static float scale = 1f;
         internal static double timeD;
 
-        /// <summary>Scaled seconds of the current frame (the same during FixedUpdate).</summary>
-        public static float deltaTime { get; private set; } = Engine.FrameTime;
-        public static float unscaledDeltaTime => Engine.FrameTime;
-        public static float fixedDeltaTime { get; set; } = Engine.FrameTime;
+        /// <summary>Seconds of the current frame (the same during FixedUpdate).</summary>
+        public static float deltaTime => Engine.FrameTime;
         public static int frameCount { get; private set; }
-        public static float time => (float)timeD;
-
-        public static float timeScale
-        {
-            get { return scale; }
-            set { scale = Math.Max(0f, value); }
-        }
 
         internal static void BeginFrame()
         {
-            double dt = FrameSeconds * (double)(decimal)scale;
             frameCount++;
-            deltaTime = (float)dt;
-            timeD += dt;
+            timeD += FrameSeconds;
         }
 
         internal static void ResetState()
         {
             timeD = 0;
-            scale = 1f;
             frameCount = 0;
-            deltaTime = Engine.FrameTime;
-            fixedDeltaTime = Engine.FrameTime;
         }
     }
 
-    /// <summary>Mouse state fed by Engine.Tap: button 0 goes down in the tap's frame and up in the next.</summary>
+    /// <summary>Mouse state fed by Engine.Tap: button 0 goes down in the tap's frame.</summary>
     public static class Input
     {
         internal static readonly Queue<Vector3> taps = new Queue<Vector3>();
         static bool down;
-        static bool held;
-        static bool up;
 
         public static Vector3 mousePosition { get; private set; }
         public static bool GetMouseButtonDown(int button) => button == 0 && down;
-        public static bool GetMouseButton(int button) => button == 0 && held;
-        public static bool GetMouseButtonUp(int button) => button == 0 && up;
 
         internal static void BeginFrame()
         {
-            up = held;
-            down = held = taps.Count > 0;
+            down = taps.Count > 0;
             if (down)
             {
                 mousePosition = taps.Dequeue();
@@ -962,7 +919,7 @@ namespace UnityEngine
         internal static void ResetState()
         {
             taps.Clear();
-            down = held = up = false;
+            down = false;
             mousePosition = Vector3.zero;
         }
     }
@@ -989,11 +946,8 @@ namespace UnityEngine
         static string Text(object message) => message == null ? "Null" : message.ToString();
 
         public static void Log(object message) => Console.Out.WriteLine(Text(message));
-        public static void Log(object message, Object context) => Log(message);
         public static void LogWarning(object message) => Console.Out.WriteLine("Warning: " + Text(message));
-        public static void LogWarning(object message, Object context) => LogWarning(message);
         public static void LogError(object message) => Console.Out.WriteLine("Error: " + Text(message));
-        public static void LogError(object message, Object context) => LogError(message);
 
         /// <summary>The exception's type and message, then its stack trace.</summary>
         public static void LogException(Exception exception)
@@ -1009,7 +963,6 @@ namespace UnityEngine
     public static class Application
     {
         public static string version => "1.0";
-        public static bool isPlaying => true;
         public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
 
         /// <summary>The folder named by PERSISTENT_DATA_PATH, else ./save; created when missing.</summary>

@@ -12,8 +12,6 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; private set; }
-        public float progress => isDone ? 1f : 0f;
-        public bool allowSceneActivation { get; set; } = true;
 
         internal void Finish() => isDone = true;
     }
@@ -24,7 +22,6 @@ namespace UnityEngine.SceneManagement
     public enum LoadSceneMode
     {
         Single,
-        Additive,
     }
 
     public struct Scene
@@ -35,17 +32,12 @@ namespace UnityEngine.SceneManagement
         }
 
         public string name { get; }
-        public bool isLoaded => !string.IsNullOrEmpty(name);
     }
 
     public static class SceneManager
     {
-        static Scene active;
-
         /// <summary>Raised after the switch, with LoadSceneMode.Single; a failing handler is printed.</summary>
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
-
-        public static Scene GetActiveScene() => active;
 
         /// <summary>Switches at the end of the current frame (or of the next Engine.Step).</summary>
         public static void LoadScene(string sceneName) => Engine.RequestScene(sceneName, null);
@@ -59,12 +51,12 @@ namespace UnityEngine.SceneManagement
 
         internal static void Loaded(string name)
         {
-            active = new Scene(name);
+            Scene scene = new Scene(name);
             foreach (Delegate handler in sceneLoaded?.GetInvocationList() ?? new Delegate[0])
             {
                 try
                 {
-                    ((UnityAction<Scene, LoadSceneMode>)handler)(active, LoadSceneMode.Single);
+                    ((UnityAction<Scene, LoadSceneMode>)handler)(scene, LoadSceneMode.Single);
                 }
                 catch (Exception e)
                 {
@@ -76,7 +68,6 @@ namespace UnityEngine.SceneManagement
         internal static void ResetState()
         {
             sceneLoaded = null;
-            active = default(Scene);
         }
     }
 }
@@ -84,8 +75,6 @@ namespace UnityEngine.SceneManagement
 namespace UnityEngine.Events
 {
     public delegate void UnityAction();
-
-    public delegate void UnityAction<T0>(T0 arg0);
 
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
@@ -96,30 +85,12 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction call) => listeners.Add(call);
         public void RemoveListener(UnityAction call) => listeners.RemoveAll(l => l.Equals(call));
-        public void RemoveAllListeners() => listeners.Clear();
 
         public void Invoke()
         {
             foreach (UnityAction listener in listeners.ToArray())
             {
                 listener();
-            }
-        }
-    }
-
-    public class UnityEvent<T0>
-    {
-        readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
-
-        public void AddListener(UnityAction<T0> call) => listeners.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => listeners.RemoveAll(l => l.Equals(call));
-        public void RemoveAllListeners() => listeners.Clear();
-
-        public void Invoke(T0 arg0)
-        {
-            foreach (UnityAction<T0> listener in listeners.ToArray())
-            {
-                listener(arg0);
             }
         }
     }

@@ -8,21 +8,11 @@ namespace UnityEngine.UI
     public class Graphic : MonoBehaviour
     {
         public Color color = Color.white;
-        public RectTransform rectTransform => transform as RectTransform;
     }
 
     public class Image : Graphic
     {
-        public enum Type
-        {
-            Simple,
-            Sliced,
-            Tiled,
-            Filled,
-        }
-
         public Sprite sprite;
-        public Type type;
         internal float fill = 1f;
 
         /// <summary>Kept between 0 and 1.</summary>
@@ -36,29 +26,12 @@ namespace UnityEngine.UI
     public class Text : Graphic
     {
         public string text = string.Empty;
-        public int fontSize = 14;
     }
 
     [RequireComponent(typeof(RectTransform))]
     public class Selectable : MonoBehaviour
     {
         public bool interactable = true;
-
-        /// <summary>interactable, unless an enabled CanvasGroup above says otherwise.</summary>
-        public bool IsInteractable()
-        {
-            for (Transform t = transform; t is object; t = t.parent)
-            {
-                foreach (CanvasGroup group in t.GetComponents<CanvasGroup>())
-                {
-                    if (group.enabled && !group.interactable)
-                    {
-                        return false;
-                    }
-                }
-            }
-            return interactable;
-        }
     }
 
     public class Button : Selectable
@@ -72,25 +45,5 @@ namespace UnityEngine.UI
 
     public class Toggle : Selectable
     {
-        public class ToggleEvent : UnityEvent<bool>
-        {
-        }
-
-        public ToggleEvent onValueChanged = new ToggleEvent();
-        internal bool on;
-
-        /// <summary>Setting a new value raises onValueChanged.</summary>
-        public bool isOn
-        {
-            get { return on; }
-            set
-            {
-                if (on != value)
-                {
-                    on = value;
-                    onValueChanged.Invoke(value);
-                }
-            }
-        }
     }
 }

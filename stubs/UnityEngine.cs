@@ -50,38 +50,20 @@ namespace UnityEngine
 
         internal Object ShallowCopy() => (Object)MemberwiseClone();
 
-        // Instantiate: a deep copy of the GameObject hierarchy (see Engine.Clone).
+        // Instantiate: a deep copy of the GameObject hierarchy (see Engine.Clone); the rotation is not kept.
         public static T Instantiate<T>(T original) where T : Object =>
-            (T)Engine.Clone(original, null, false, Vector3.zero, Quaternion.identity, false);
+            (T)Engine.Clone(original, null, false, Vector3.zero);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
-            (T)Engine.Clone(original, null, true, position, rotation, false);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object =>
-            (T)Engine.Clone(original, parent, true, position, rotation, false);
+            (T)Engine.Clone(original, null, true, position);
         public static T Instantiate<T>(T original, Transform parent) where T : Object =>
-            (T)Engine.Clone(original, parent, false, Vector3.zero, Quaternion.identity, false);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object =>
-            (T)Engine.Clone(original, parent, false, Vector3.zero, Quaternion.identity, worldPositionStays);
-        public static Object Instantiate(Object original) =>
-            Engine.Clone(original, null, false, Vector3.zero, Quaternion.identity, false);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) =>
-            Engine.Clone(original, null, true, position, rotation, false);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) =>
-            Engine.Clone(original, parent, true, position, rotation, false);
-        public static Object Instantiate(Object original, Transform parent) =>
-            Engine.Clone(original, parent, false, Vector3.zero, Quaternion.identity, false);
-        public static Object Instantiate(Object original, Transform parent, bool worldPositionStays) =>
-            Engine.Clone(original, parent, false, Vector3.zero, Quaternion.identity, worldPositionStays);
+            (T)Engine.Clone(original, parent, false, Vector3.zero);
 
         /// <summary>Destroys at the end of the frame; from now on the Find calls no longer return it.</summary>
-        public static void Destroy(Object obj) => Engine.Destroy(obj, 0f);
-        public static void Destroy(Object obj, float t) => Engine.Destroy(obj, t);
-        public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
+        public static void Destroy(Object obj) => Engine.Destroy(obj);
         public static void DontDestroyOnLoad(Object target) => Engine.DontDestroyOnLoad(target);
 
         /// <summary>Objects of that type (interfaces too) on active GameObjects, not being destroyed.</summary>
         public static Object[] FindObjectsOfType(Type type) => Engine.FindObjects(type, false).ToArray();
-        public static T[] FindObjectsOfType<T>() where T : Object => Engine.FindObjects(typeof(T), false).ConvertAll(o => (T)o).ToArray();
-        public static T FindObjectOfType<T>() where T : Object => Engine.FindObjects(typeof(T), false).Find(o => true) as T;
     }
 
     public sealed class GameObject : Object
@@ -98,25 +80,12 @@ namespace UnityEngine
         internal bool registered;
 
         public string tag { get; set; } = "Untagged";
-        public int layer { get; set; }
-
-        public GameObject() : this("New Game Object")
-        {
-        }
 
         public GameObject(string name)
         {
             objectName = name;
             AttachTransform(new Transform());
             Engine.Register(this);
-        }
-
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (Type type in components)
-            {
-                AddComponent(type);
-            }
         }
 
         /// <summary>Unregistered, message-free object used by Instantiate while it copies.</summary>
@@ -202,7 +171,6 @@ namespace UnityEngine
 
         /// <summary>Adds the [RequireComponent] types first; Awake/OnEnable run at once when active.</summary>
         public T AddComponent<T>() where T : Component => (T)Engine.AddComponent(this, typeof(T));
-        public Component AddComponent(Type componentType) => Engine.AddComponent(this, componentType);
 
         /// <summary>An active object by name, or by a path of names such as "Root/Child".</summary>
         public static GameObject Find(string name)
@@ -263,23 +231,13 @@ namespace UnityEngine
             }
         }
 
-        public string tag
-        {
-            get { return go.tag; }
-            set { go.tag = value; }
-        }
-
-        public bool CompareTag(string tag) => go.tag == tag;
         public T GetComponent<T>() => go.GetComponent<T>();
-        public Component GetComponent(Type type) => go.GetComponent(type);
-        public T[] GetComponents<T>() => go.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
     }
 
     /// <summary>
-    /// Position, scale and rotation, kept as local values. The world position is the parent's world
-    /// position plus the local position (no rotation or scale maths).
+    /// Position and scale, kept as local values. The world position is the parent's world position
+    /// plus the local position (no rotation or scale maths).
     /// </summary>
     public class Transform : Component, IEnumerable
     {
@@ -290,7 +248,6 @@ namespace UnityEngine
 
         internal Vector3 localPos;
         internal Vector3 localScl = Vector3.one;
-        internal Quaternion localRot = Quaternion.identity;
 
         public Vector3 localPosition
         {
@@ -310,18 +267,6 @@ namespace UnityEngine
             set { localScl = value; }
         }
 
-        public Quaternion rotation
-        {
-            get { return localRot; }
-            set { localRot = value; }
-        }
-
-        public Quaternion localRotation
-        {
-            get { return localRot; }
-            set { localRot = value; }
-        }
-
         /// <summary>Setting it is SetParent(value, true).</summary>
         public Transform parent
         {
@@ -329,8 +274,6 @@ namespace UnityEngine
             set { SetParent(value, true); }
         }
 
-        public Transform root => parentT is null ? this : parentT.root;
-        public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 
@@ -368,8 +311,6 @@ namespace UnityEngine
     /// <summary>UI transform; anchoredPosition is the local x and y.</summary>
     public class RectTransform : Transform
     {
-        public Vector2 sizeDelta = new Vector2(100f, 100f);
-
         public Vector2 anchoredPosition
         {
             get { return new Vector2(localPos.x, localPos.y); }
@@ -397,8 +338,6 @@ namespace UnityEngine
                 }
             }
         }
-
-        public bool isActiveAndEnabled => enabledField && go is object && go.activeInHierarchy;
     }
 
     /// <summary>
@@ -444,16 +383,11 @@ namespace UnityEngine
         /// <summary>By name: only coroutines started by name. By IEnumerator: that very instance.</summary>
         public void StopCoroutine(string methodName) => Engine.StopCoroutines(this, c => c.methodName == methodName);
         public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutines(this, c => ReferenceEquals(c.routine, routine));
-        public void StopCoroutine(Coroutine routine) => Engine.StopCoroutines(this, c => ReferenceEquals(c, routine));
         public void StopAllCoroutines() => Engine.StopCoroutines(this, c => true);
 
         /// <summary>Calls the parameterless method after time seconds of game time, even while inactive.</summary>
-        public void Invoke(string methodName, float time) => Engine.AddInvoke(this, methodName, time, 0f);
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => Engine.AddInvoke(this, methodName, time, repeatRate);
-        public void CancelInvoke() => Engine.CancelInvokes(this, null);
+        public void Invoke(string methodName, float time) => Engine.AddInvoke(this, methodName, time);
         public void CancelInvoke(string methodName) => Engine.CancelInvokes(this, methodName);
-        public bool IsInvoking() => Engine.IsInvoking(this, null);
-        public bool IsInvoking(string methodName) => Engine.IsInvoking(this, methodName);
 
         public static void print(object message) => Debug.Log(message);
     }
@@ -462,7 +396,7 @@ namespace UnityEngine
     {
     }
 
-    /// <summary>Waits for that many seconds of scaled game time.</summary>
+    /// <summary>Waits for that many seconds of game time.</summary>
     public sealed class WaitForSeconds : YieldInstruction
     {
         internal readonly float seconds;
@@ -501,32 +435,11 @@ namespace UnityEngine
     {
     }
 
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class HideInInspector : Attribute
-    {
-    }
-
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
     public sealed class HeaderAttribute : Attribute
     {
-        public readonly string header;
-
         public HeaderAttribute(string header)
         {
-            this.header = header;
-        }
-    }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class RangeAttribute : Attribute
-    {
-        public readonly float min;
-        public readonly float max;
-
-        public RangeAttribute(float min, float max)
-        {
-            this.min = min;
-            this.max = max;
         }
     }
 
@@ -539,11 +452,6 @@ namespace UnityEngine
         public RequireComponent(Type requiredComponent)
         {
             types = new[] { requiredComponent };
-        }
-
-        public RequireComponent(Type requiredComponent, Type requiredComponent2)
-        {
-            types = new[] { requiredComponent, requiredComponent2 };
         }
     }
 }
