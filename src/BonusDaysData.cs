@@ -164,7 +164,7 @@ public class BonusDaysData {
 			{
 				Dictionary<string, object> tmpData = (Dictionary<string, object>)dataObj;
 
-				int randomIndex = UnityEngine.Random.Range(0, tmpData.Keys.Count -1);
+				int randomIndex = UnityEngine.Random.Range(0, tmpData.Keys.Count);
 				int tempCounter = 0;
 				foreach(KeyValuePair<string, object> dialog in tmpData)
 				{
@@ -212,7 +212,7 @@ public class BonusDaysData {
 			{
 				Dictionary<string, object> tmpData = (Dictionary<string, object>)dataObj;
 				ConsoleApp.Log("---------------------------" + tmpData.Keys.Count);
-				int randomIndex = UnityEngine.Random.Range(0, tmpData.Keys.Count -1);
+				int randomIndex = UnityEngine.Random.Range(0, tmpData.Keys.Count);
 				int tempCounter = 0;
 				foreach(KeyValuePair<string, object> dialog in tmpData)
 				{

@@ -19,7 +19,8 @@ public class Bullet : MonoBehaviour
 
     public virtual void Initialize(string nameOfWeapon)
     {
-        weaponRef = WeaponsManager.Instance.GetWeaponByName(nameOfWeapon);
+        // a copy of the weapon's figures: a weapon may change its own (the Drum's Damage)
+        weaponRef = WeaponsManager.Instance.GetWeaponByName(nameOfWeapon).Copy();
         rigid = GetComponent<Rigidbody2D>();
         coll = GetComponent<Collider2D>();
         HudUI.GAME_PAUSED += OnGamePausedHandler;

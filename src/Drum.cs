@@ -98,8 +98,8 @@ public class Drum : Bullet
         while (true)
         {
             yield return new WaitForSeconds(0.5f);
-            // Damage on weaponRef is overwritten with the per-tick value before every tick. The
-            // landing blast uses whatever Damage held before the first tick.
+            // Damage on weaponRef (this drum's own copy) is overwritten with the per-tick value
+            // before every tick. The landing blast uses the weapon's Damage.
             weaponRef.Damage = slowDamagePerHalfSecond;
             CheckForOtherObjects();
         }

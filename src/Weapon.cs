@@ -60,4 +60,12 @@ public class Weapon
     {
         get { return extraData; }
     }
+
+    /// <summary>
+    /// The same figures in a Weapon of its own, for one dropped weapon.
+    /// </summary>
+    public Weapon Copy()
+    {
+        return (Weapon)MemberwiseClone();
+    }
 }

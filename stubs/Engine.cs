@@ -927,7 +927,8 @@ namespace UnityEngine
     public static class Random
     {
         internal const int DefaultSeed = 12345;
-        static System.Random generator = new System.Random(DefaultSeed);
+        // seeded from the clock, as Unity seeds it at every start; Engine.Reset seeds it fixed
+        static System.Random generator = new System.Random(Environment.TickCount);
 
         public static void InitState(int seed) => generator = new System.Random(seed);
 

@@ -73,8 +73,7 @@ public class DataRuleTests
             Assert.True(bonus.CanStartTimer());
             Assert.False(bonus.CanStartTimer());
 
-            Dictionary<string, int> rewards = bonus.GetNotificationRewards();
-            Assert.InRange(rewards["Coins"], 50, 99);
+            Assert.Single(bonus.GetNotificationRewards());
 
             bonus.UpdatNotificationeDates();
             Assert.Equal(bonus.LastNotificationDateTime.AddSeconds(10800), bonus.NextNotificationTime);
@@ -82,6 +81,25 @@ public class DataRuleTests
 
             GameData.Instance.UserLevel = 99;
             Assert.Null(bonus.GetNotificationRewards());
+        }
+    }
+
+    [Fact]
+    public void A_roll_picks_any_entry_of_a_reward_group_the_last_one_too()
+    {
+        using (new Play(null, false))
+        {
+            BonusDaysData.Instance.Initialize();
+            HashSet<string> rolled = new HashSet<string>();
+            for (int i = 0; i < 20; i++)
+            {
+                foreach (KeyValuePair<string, int> reward in BonusDaysData.Instance.GetNotificationRewards())
+                {
+                    rolled.Add(reward.Key);
+                    Assert.InRange(reward.Value, reward.Key == "Coins" ? 50 : 1, reward.Key == "Coins" ? 99 : 1);
+                }
+            }
+            Assert.Equal(new HashSet<string> { "Coins", "Potion" }, rolled);
         }
     }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -16,14 +17,18 @@ public class JobTests
         string yesterday = DateTime.Now.AddDays(-1).ToString("yyyy-MM-dd");
         using (Play play = new Play(Play.PastTutorial + "UPDATE BonusData SET successive_played_days = 2, last_played = '" + yesterday + "', last_notification = '" + yesterday + " 08:00:00'"))
         {
+            Dictionary<string, int> rolled = null;
+            BonusDaysData.BonusDay += (days, rewards) => rolled = rewards;
             play.Do("wait 1.5");
             Assert.Equal("Day 3", Play.Text("Day"));
 
             play.Do("click Claim", "wait 8");
 
-            Assert.InRange(GameData.Instance.Coins, 400 + 150, 400 + 199);
+            Assert.Equal(3, rolled.Count);
+            Assert.Equal(400 + rolled.GetValueOrDefault("Coins"), GameData.Instance.Coins);
+            Assert.Equal(3 + rolled.GetValueOrDefault("Potion"), GameData.Instance.Potions);
             Assert.Equal(GameData.Instance.Coins.ToString(), Play.Query("select coins from GameSettings"));
-            Assert.InRange(int.Parse(Play.Query("select counts from Weapons where name = 'Kamikaze Bee'")), 4, 5);
+            Assert.Equal((3 + rolled.GetValueOrDefault("Kamikaze Bee")).ToString(), Play.Query("select counts from Weapons where name = 'Kamikaze Bee'"));
             Assert.Null(Play.Shown("DailyBonusUI"));
         }
     }

@@ -155,6 +155,24 @@ public class RoundRuleTests
     }
 
     [Fact]
+    public void Each_drum_of_a_round_lands_for_the_weapons_damage()
+    {
+        using (Play play = new Play(Play.Level2("1, 'Walker', 1, 100, 0, 0, 'False'")))
+        {
+            play.Do("click Node2", "wait 3", "click Drum");
+            play.TapOn("Walker");
+            play.Do("wait 3.5");
+            Assert.Null(Play.Find<Drum>());
+            int health = int.Parse(Play.Text("WalkerHealth"));
+
+            play.Do("click Drum");
+            play.TapOn("Walker");
+            play.Do("wait 0.3");
+            Assert.Equal((health - 20).ToString(), Play.Text("WalkerHealth"));
+        }
+    }
+
+    [Fact]
     public void A_burn_hits_its_enemy_the_given_steps_spread_over_the_given_time_then_goes()
     {
         using (new Play(null, false))
