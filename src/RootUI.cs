@@ -5,8 +5,9 @@ using UnityEngine.UI;
 using DG.Tweening;
 
 /// <summary>
-/// The hub of the game scene: starts the game's data and popups, shows the level map, starts the
-/// rounds, opens the mini shop for the continue popup, and sets the music per screen.
+/// The hub of the game scene: starts the game's data and popups, shows the level map (level 1 until
+/// it is cleared), starts the rounds, opens the mini shop for the continue popup, and sets the music
+/// per screen.
 /// </summary>
 public class RootUI : MonoBehaviour
 {
@@ -129,6 +130,13 @@ public class RootUI : MonoBehaviour
 
     public void ShowMainMenu()
     {
+        // the map refuses level 1 in tutorial mode (NodeUI): until it is cleared, it is played again
+        if (!NodesManager.Instance.GetNodeById(1).Cleared)
+        {
+            StartLevel(1);
+            return;
+        }
+
         gameInit.Hide();
         hudUI.gameObject.SetActive(false);
 

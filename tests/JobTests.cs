@@ -15,7 +15,7 @@ public class JobTests
     public void J2_a_new_day_shows_the_daily_bonus_and_claim_credits_its_rewards()
     {
         string yesterday = DateTime.Now.AddDays(-1).ToString("yyyy-MM-dd");
-        using (Play play = new Play(Play.PastTutorial + "UPDATE BonusData SET successive_played_days = 2, last_played = '" + yesterday + "', last_notification = '" + yesterday + " 08:00:00'"))
+        using (Play play = new Play(Play.Level2() + "UPDATE BonusData SET successive_played_days = 2, last_played = '" + yesterday + "', last_notification = '" + yesterday + " 08:00:00'"))
         {
             Dictionary<string, int> rolled = null;
             BonusDaysData.BonusDay += (days, rewards) => rolled = rewards;
@@ -279,7 +279,7 @@ public class JobTests
     [Fact]
     public void J16_removing_an_equipped_card_frees_its_slot_but_the_shotgun_stays()
     {
-        using (Play play = new Play(Play.PastTutorial))
+        using (Play play = new Play(Play.Level2()))
         {
             play.Do("wait 0.1");
             GameData.Instance.shopSelectedItems[(int)TapDefenseConstants.WEAPON_PICKS.PRIMARY] = 1;

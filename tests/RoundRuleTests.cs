@@ -81,7 +81,7 @@ public class RoundRuleTests
     }
 
     [Fact]
-    public void A_new_players_loss_stores_no_clear_and_offers_no_play_again()
+    public void A_new_players_loss_stores_no_clear_and_offers_no_play_again_and_the_map_brings_level_1_back()
     {
         using (Play play = new Play())
         {
@@ -94,6 +94,16 @@ public class RoundRuleTests
             Assert.Equal("False", Play.Query("select cleared from Levels where id = 1"));
             Assert.Equal("True", Play.Query("select locked from Levels where id = 2"));
             Assert.Equal("1", Play.Query("select userLevel from GameSettings"));
+
+            play.Do("click LoseMap", "wait 2");
+            Assert.Null(Play.Shown("Node1"));
+            Assert.Equal("Level 1", Play.Text("LevelText"));
+            Assert.Equal("100", Play.Text("PlayerHealth"));
+
+            play.Restart();
+            play.Do("wait 0.1");
+            Assert.Null(Play.Shown("Node1"));
+            Assert.Equal("Level 1", Play.Text("LevelText"));
         }
     }
 
