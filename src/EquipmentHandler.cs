@@ -2,8 +2,9 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The equipped weapon cards. A card's remove button (CardEquipButton.UnEquip) frees the slot
-/// that weapon holds in GameData.shopSelectedItems and hides the card.
+/// The equipped weapon cards, stored in their slots when the map first shows. A card's remove
+/// button (CardEquipButton.UnEquip) frees the slot that weapon holds in
+/// GameData.shopSelectedItems and hides the card.
 /// </summary>
 public class EquipmentHandler : MonoBehaviour
 {
@@ -15,11 +16,15 @@ public class EquipmentHandler : MonoBehaviour
         CardEquipButton.UnEquip += OnUnEquipHandler;
     }
 
+    // The cards are the equipped weapons, one a slot in WEAPON_PICKS order: the first, the
+    // Shotgun, in PRIMARY.
     private void Start()
     {
-        foreach (CardEquipButton card in cards)
+        WeaponsManager.Instance.ParseData();
+        for (int slot = 0; slot < cards.Count; slot++)
         {
-            card.Initialize(this);
+            cards[slot].Initialize(this);
+            GameData.Instance.shopSelectedItems[slot] = WeaponsManager.Instance.GetWeaponByName(cards[slot].name).Id;
         }
     }
 

@@ -282,12 +282,11 @@ public class JobTests
         using (Play play = new Play(Play.Level2()))
         {
             play.Do("wait 0.1");
-            GameData.Instance.shopSelectedItems[(int)TapDefenseConstants.WEAPON_PICKS.PRIMARY] = 1;
-            GameData.Instance.shopSelectedItems[(int)TapDefenseConstants.WEAPON_PICKS.SECONDARY] = 11;
+            Assert.Equal(11, GameData.Instance.shopSelectedItems[(int)TapDefenseConstants.WEAPON_PICKS.BACKUP]);
 
             play.Do("click RemoveDrum", "click RemoveShotgun");
 
-            Assert.Equal(-1, GameData.Instance.shopSelectedItems[(int)TapDefenseConstants.WEAPON_PICKS.SECONDARY]);
+            Assert.Equal(-1, GameData.Instance.shopSelectedItems[(int)TapDefenseConstants.WEAPON_PICKS.BACKUP]);
             Assert.Equal(1, GameData.Instance.shopSelectedItems[(int)TapDefenseConstants.WEAPON_PICKS.PRIMARY]);
             Assert.Null(Play.Shown("RemoveDrum"));
             Assert.NotNull(Play.Shown("RemoveShotgun"));
