@@ -6,8 +6,8 @@ using DG.Tweening;
 
 /// <summary>
 /// The hub of the game scene: starts the game's data and popups, shows the level map (level 1 until
-/// it is cleared), starts the rounds, opens the mini shop for the continue popup, and sets the music
-/// per screen.
+/// it is cleared), starts the rounds, opens the shop from the map and as the continue popup's mini
+/// shop, and sets the music per screen.
 /// </summary>
 public class RootUI : MonoBehaviour
 {
@@ -171,6 +171,12 @@ public class RootUI : MonoBehaviour
     {
         continueUI = ui;
 
+        ShowShop();
+    }
+
+    // the map's shop button
+    public void ShowShop()
+    {
         buyShopPanel.gameObject.SetActive(true);
         buyShopPanel.Activate = true;
     }

@@ -255,23 +255,31 @@ public class JobTests
     }
 
     [Fact]
-    public void J15_short_of_potions_the_continue_opens_the_shop_whose_store_answers_unpaid()
+    public void J15_the_shop_opens_from_the_map_and_for_a_continue_short_of_potions_and_its_store_answers_unpaid()
     {
         using (Play play = new Play(Play.Level2("1, 'Walker', 3, 0, 0, 0, 'False'") + "UPDATE GameSettings SET potions = 0;"))
         {
-            play.Do("click Node2");
-            Assert.True(play.Until(() => Play.Shown("ContinueUI") != null, 60));
-            play.Do("wait 0.5", "click Buy", "wait 0.5");
+            play.Do("wait 0.1", "click Shop", "wait 0.5");
             Assert.Equal("0.99", Play.Text("Slot1Cost"));
             Assert.Equal("2500", Play.Text("Slot1Quantity"));
             Assert.Equal("10", Play.Text("Slot5Quantity"));
 
-            play.Do("click Slot1", "wait 0.5");
+            play.Do("click Slot1", "click DoubleUpCoins", "wait 0.5");
+            Assert.Equal("400", Play.Query("select coins from GameSettings"));
+            Assert.False(GameData.Instance.Mode2X);
+
+            play.Do("click CloseShop", "wait 0.5");
+            Assert.Null(Play.Shown("ShopPanel"));
+            Assert.NotNull(Play.Shown("Node2"));
+
+            play.Do("click Node2");
+            Assert.True(play.Until(() => Play.Shown("ContinueUI") != null, 60));
+            play.Do("wait 0.5", "click Buy", "wait 0.5", "click Slot1", "wait 0.5");
             Assert.Equal("400", Play.Query("select coins from GameSettings"));
             Assert.NotNull(Play.Shown("ContinueUI"));
 
             play.Do("click CloseShop", "wait 6");
-            Assert.Null(Play.Shown("Shop"));
+            Assert.Null(Play.Shown("ShopPanel"));
             Assert.NotNull(Play.Shown("GameLoseUI"));
         }
     }

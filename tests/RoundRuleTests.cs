@@ -38,7 +38,7 @@ public class RoundRuleTests
             NextContinue(play);
             Assert.Equal("7", Play.Text("BuyCost"));
             play.Do("click Buy");
-            Assert.NotNull(Play.Shown("Shop"));
+            Assert.NotNull(Play.Shown("ShopPanel"));
             Assert.Equal(1, GameData.Instance.Potions);
         }
     }
@@ -71,7 +71,7 @@ public class RoundRuleTests
 
             // Only a test may make the store answer paid: it raises the store's purchase event itself.
             Delegate finished = (Delegate)typeof(Billing).GetField("DidFinishProductPurchaseEvent", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-            finished.DynamicInvoke(new BillingTransaction("com.mibenix.ragemo.small.milk.pack", eBillingTransactionState.PURCHASED, eBillingTransactionVerificationState.SUCCESS, null));
+            finished.DynamicInvoke(new BillingTransaction(Play.Query("select android from InAppPurchase where isPosion = 'True' and quantity = 10"), eBillingTransactionState.PURCHASED, eBillingTransactionVerificationState.SUCCESS, null));
 
             Assert.True(GameData.Instance.Potions > 0);
             Assert.Equal("100", Play.Text("PlayerHealth"));
