@@ -57,21 +57,28 @@ public static class Host
 
     static string Click(string name)
     {
-        Button button = Engine.Objects
+        Selectable control = Engine.Objects
             .Where(g => g.name == name && g.activeInHierarchy)
-            .Select(g => g.GetComponent<Button>())
+            .Select(g => g.GetComponent<Selectable>())
             .FirstOrDefault(b => b != null);
-        if (button == null)
+        if (control == null)
         {
             return "no button " + name + " on screen";
         }
-        if (!button.enabled || !button.interactable)
+        if (!control.enabled || !control.interactable)
         {
             return name + " can't be pressed now";
         }
         try
         {
-            button.onClick.Invoke();
+            if (control is Toggle toggle)
+            {
+                toggle.isOn = !toggle.isOn;
+            }
+            else
+            {
+                ((Button)control).onClick.Invoke();
+            }
         }
         catch (Exception e)
         {
@@ -83,7 +90,8 @@ public static class Host
     }
 
     /// <summary>
-    /// The active objects that show something, with their texts, sprites and animations, then the music.
+    /// The active objects that show something, with their texts, sprites and animations, then the music
+    /// and the sound effects.
     /// </summary>
     public static string Look()
     {
@@ -121,6 +129,11 @@ public static class Host
             {
                 line.Append(button.enabled && button.interactable ? " (button)" : " (button, off)");
             }
+            Toggle toggle = g.GetComponent<Toggle>();
+            if (toggle != null)
+            {
+                line.Append(" (toggle " + (toggle.isOn ? "on" : "off") + (toggle.enabled && toggle.interactable ? ")" : ", locked)"));
+            }
             if (line.Length > 0 || g.CompareTag("Player") || g.CompareTag("NPC"))
             {
                 Vector3 p = g.transform.position;
@@ -132,6 +145,11 @@ public static class Host
             AudioSource music = SoundManager.Instance.GetComponent<AudioSource>();
             text.Append("music: " + (music.clip != null ? music.clip.name : "none") + (music.isPlaying ? "" : " (stopped)")
                 + (music.mute ? " (muted)" : "") + string.Format(CultureInfo.InvariantCulture, ", pitch {0}", music.pitch));
+        }
+        if (SFXManager.Instance != null)
+        {
+            AudioSource effects = SFXManager.Instance.GetComponent<AudioSource>();
+            text.Append("\neffects: " + (effects.lastOneShot != null ? effects.lastOneShot.name : "none") + (effects.mute ? " (muted)" : ""));
         }
         return text.ToString().TrimEnd();
     }

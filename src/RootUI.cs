@@ -74,6 +74,7 @@ public class RootUI : MonoBehaviour
         StartCoroutine(InitializeBonusDays());
 
         SoundManager.Instance.PlayBackgroundMusic(GameData.Instance.IsSoundOn);
+        SFXManager.Instance.PlayBackgroundMusic(GameData.Instance.IsSfxOn);
 
         if (GameData.Instance.skipMainMenu)
         {

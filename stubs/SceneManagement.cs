@@ -76,6 +76,8 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
 
+    public delegate void UnityAction<T0>(T0 arg0);
+
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
     /// <summary>Runtime listeners only; Invoke calls those added before it, in order.</summary>
@@ -91,6 +93,23 @@ namespace UnityEngine.Events
             foreach (UnityAction listener in listeners.ToArray())
             {
                 listener();
+            }
+        }
+    }
+
+    /// <summary>The same with one argument.</summary>
+    public class UnityEvent<T0>
+    {
+        readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
+
+        public void AddListener(UnityAction<T0> call) => listeners.Add(call);
+        public void RemoveListener(UnityAction<T0> call) => listeners.RemoveAll(l => l.Equals(call));
+
+        public void Invoke(T0 arg0)
+        {
+            foreach (UnityAction<T0> listener in listeners.ToArray())
+            {
+                listener(arg0);
             }
         }
     }

@@ -1,5 +1,6 @@
 // Stand-in for Unity's UnityEngine.UI: Graphic, Image, Text, Selectable, Button and Toggle. State
-// only; a click is the host calling button.onClick.Invoke() when the button is interactable.
+// only; a click is the host calling button.onClick.Invoke(), or flipping toggle.isOn, when it is
+// interactable.
 using UnityEngine.Events;
 
 namespace UnityEngine.UI
@@ -45,5 +46,27 @@ namespace UnityEngine.UI
 
     public class Toggle : Selectable
     {
+        public class ToggleEvent : UnityEvent<bool>
+        {
+        }
+
+        public ToggleEvent onValueChanged = new ToggleEvent();
+
+        [SerializeField]
+        bool on = true;
+
+        /// <summary>A new value raises onValueChanged.</summary>
+        public bool isOn
+        {
+            get { return on; }
+            set
+            {
+                if (on != value)
+                {
+                    on = value;
+                    onValueChanged.Invoke(value);
+                }
+            }
+        }
     }
 }

@@ -13,12 +13,15 @@ public class DataRuleTests
     const string PastTutorial = "UPDATE GameSettings SET tutorial_world_1 = 'True';";
 
     [Fact]
-    public void J1_settings_and_wallet_are_stored_and_read_back_on_the_next_start()
+    public void J1_settings_changed_in_the_popup_and_the_wallet_are_stored_and_applied_on_the_next_start()
     {
-        using (Play play = new Play(PastTutorial))
+        using (Play play = new Play(Play.Level2()))
         {
-            play.Do("wait 0.1");
-            GameData.Instance.IsSoundOn = false;
+            play.Do("click Node2", "click PauseButton", "wait 1.5", "click Settings", "wait 0.5", "click Music");
+            Assert.Contains("music: music_normal_2 (muted)", play.Do("look"));
+            play.Do("click SoundEffects", "click CloseSettings", "wait 0.5");
+            Assert.Null(Play.Shown("SettingsUI"));
+            Assert.NotNull(Play.Shown("PauseUI"));
             GameData.Instance.Coins += 100;
             GameData.Instance.Mode2X = true;
 
@@ -26,9 +29,10 @@ public class DataRuleTests
             play.Do("wait 0.1");
 
             Assert.Equal(500, GameData.Instance.Coins);
-            Assert.False(GameData.Instance.IsSoundOn);
+            Assert.Equal("False", Play.Query("select music from GameSettings"));
+            Assert.Equal("False", Play.Query("select sfx from GameSettings"));
             Assert.False(GameData.Instance.IsAdsAvailable);
-            Assert.Contains("(muted)", play.Do("look"));
+            Assert.Contains("music: music_menu (muted), pitch 1\neffects: none (muted)", play.Do("look"));
         }
     }
 
