@@ -1,13 +1,14 @@
 using System;
 using UnityEngine;
 using UnityEngine.Advertisements;
+using UnityEngine.UI;
 
 public delegate void GameWinUIEvent(int coins);
 
 /// <summary>
-/// The win popup (GameLoseUI extends it). Showing it stores the clear of the level; its buttons
-/// play the level again, play the next one, go to the map, or double the round's coins after an
-/// ad (once per win).
+/// The win popup (GameLoseUI extends it). It shows the round's coins and stars, and showing it
+/// stores the clear of the level; its buttons play the level again, play the next one, go to the
+/// map, or double the round's coins after an ad (once per win).
 /// </summary>
 public class GameWinUI : PopupBase
 {
@@ -25,6 +26,14 @@ public class GameWinUI : PopupBase
     private bool doubleUpUsed;
 
     private bool doubleUpPending;
+
+    // the round's coins, shown when the popup opens
+    [SerializeField]
+    private Text coinsText;
+
+    // the stars of the win, each with its lit star as its first child
+    [SerializeField]
+    private Transform[] starIcon;
 
     protected override void InitializeEvents()
     {
@@ -47,6 +56,20 @@ public class GameWinUI : PopupBase
 
         doubleUpUsed = false;
         doubleUpPending = false;
+
+        if (coinsText != null)
+        {
+            coinsText.text = winCoins.ToString();
+        }
+
+        // set star rating
+        if (starIcon != null)
+        {
+            for (int i = 0; i < starIcon.Length; i++)
+            {
+                starIcon[i].GetChild(0).gameObject.SetActive(i < stars);
+            }
+        }
 
         Show();
     }

@@ -223,6 +223,8 @@ public class JobTests
             play.Do("wait 0.1");
             play.TapOn("Crate(Clone)");
             Assert.True(play.Until(() => Play.Shown("GameWinUI") != null, 5));
+            Assert.Equal("50", Play.Text("WinCoins"));
+            Assert.NotNull(Play.Shown("WinStar3On"));
 
             Assert.Equal("True", Play.Query("select cleared from Levels where id = 2"));
             Assert.Equal("3", Play.Query("select stars from Levels where id = 2"));

@@ -108,7 +108,7 @@ public class RoundRuleTests
     }
 
     [Fact]
-    public void A_win_keeps_the_better_star_count_and_never_lowers_the_user_level()
+    public void A_win_after_a_continue_shows_two_stars_keeps_the_better_star_count_and_never_lowers_the_user_level()
     {
         using (Play play = new Play(Play.Level2(ThreeWalkers) + "UPDATE Levels SET cleared = 'True', stars = 3 WHERE id = 2; UPDATE GameSettings SET userLevel = 5;"))
         {
@@ -117,6 +117,8 @@ public class RoundRuleTests
             play.Do("click Buy", "click Elephant");
             play.TapOn("Walker");
             Assert.True(play.Until(() => Play.Shown("GameWinUI") != null, 5));
+            Assert.NotNull(Play.Shown("WinStar2On"));
+            Assert.Null(Play.Shown("WinStar3On"));
 
             Assert.Equal("3", Play.Query("select stars from Levels where id = 2"));
             Assert.Equal("5", Play.Query("select userLevel from GameSettings"));
