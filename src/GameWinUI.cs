@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using UnityEngine;
 using UnityEngine.Advertisements;
 using UnityEngine.UI;
@@ -34,6 +35,12 @@ public class GameWinUI : PopupBase
     // the stars of the win, each with its lit star as its first child
     [SerializeField]
     private Transform[] starIcon;
+
+    // the next level button, where tutorial step 8 points
+    [SerializeField]
+    private Transform nextButton;
+
+    private Tutorial tutorial;
 
     protected override void InitializeEvents()
     {
@@ -87,6 +94,37 @@ public class GameWinUI : PopupBase
     private void OnRoundLeftHandler()
     {
         roundCoins = 0;
+    }
+
+    protected override void Shown()
+    {
+        base.Shown();
+
+        tutorial = nextButton != null ? TutorialHandler.Instance.GetUnfinishedTutorialById(8) : null;
+        if (tutorial != null)
+        {
+            StartCoroutine(DisplayTutorial());
+        }
+    }
+
+    // tutorial step 8 points at the next level button once the popup has moved in
+    private IEnumerator DisplayTutorial()
+    {
+        yield return new WaitForEndOfFrame();
+
+        TutorialHandler.Instance.DisplayUI(8, nextButton.position);
+    }
+
+    // every button that closes the popup completes tutorial step 8
+    public override void Hide()
+    {
+        if (tutorial != null)
+        {
+            TutorialHandler.Instance.Complete(8);
+        }
+        tutorial = null;
+
+        base.Hide();
     }
 
     protected override void UpdateDatabase()

@@ -77,9 +77,11 @@ public class GiveAwayWeaponHolder : MonoBehaviour
 
     private void DisplayTutorial()
     {
+        // read again: an earlier crate may have completed the step since
+        tutorial = TutorialHandler.Instance.GetUnfinishedTutorialById(5);
+        coll.enabled = true;
         if (tutorial != null)
         {
-            coll.enabled = true;
             Vector3 tutorialPosition = new Vector3(transform.position.x + 0.5f, transform.position.y - 0.5f, transform.position.z);
             TutorialHandler.Instance.DisplayUI(5, tutorialPosition);
         }

@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// The level map: its NodeUIs show the levels of NodesManager, in order (the first NodeUI is
-/// level 1).
+/// level 1), and tutorial step 7 points at the next level to play.
 /// </summary>
 public class LevelSelectionUI : MonoBehaviour
 {
@@ -13,6 +13,13 @@ public class LevelSelectionUI : MonoBehaviour
     [SerializeField]
     private List<Sprite> icons;
 
+    private Tutorial tutorial;
+
+    private void Awake()
+    {
+        NodeUI.LEVEL_SELECTED += OnLevelSelectedHandler;
+    }
+
     public void Initialize()
     {
         int currentLevel = GameData.Instance.UserLevel;
@@ -21,6 +28,23 @@ public class LevelSelectionUI : MonoBehaviour
         {
             nodes[i].Initialize(NodesManager.Instance.GetNodeById(i + 1), this, currentLevel);
         }
+
+        // tutorial step 7 points at the node of the next level to play
+        tutorial = TutorialHandler.Instance.GetUnfinishedTutorialById(7);
+        if (tutorial != null && currentLevel <= nodes.Count)
+        {
+            TutorialHandler.Instance.DisplayUI(7, nodes[currentLevel - 1].transform.position);
+        }
+    }
+
+    // selecting a level completes tutorial step 7
+    private void OnLevelSelectedHandler(Node node)
+    {
+        if (tutorial != null)
+        {
+            TutorialHandler.Instance.Complete(7);
+        }
+        tutorial = null;
     }
 
     /// <summary>
@@ -36,5 +60,10 @@ public class LevelSelectionUI : MonoBehaviour
             }
         }
         return null;
+    }
+
+    private void OnDestroy()
+    {
+        NodeUI.LEVEL_SELECTED -= OnLevelSelectedHandler;
     }
 }

@@ -322,11 +322,17 @@ public class JobTests
     }
 
     [Fact]
-    public void J18_the_crate_pointer_shows_until_the_first_crate_is_opened()
+    public void J18_the_tutorial_points_at_the_next_level_on_the_map_at_the_first_crate_and_at_the_win_popups_next_button()
     {
-        using (Play play = new Play(Play.Level2("1, 'Walker', 1, 0, 1, 50, 'False'", "2, 'Walker', 1, 0, 0, 0, 'False'") + "UPDATE Tutorial SET completed = 'False' WHERE step = 5;"))
+        using (Play play = new Play(Play.Level2("1, 'Walker', 1, 0, 1, 50, 'False'", OneWalker.Replace("1, 'Walker'", "2, 'Walker'")) + "UPDATE Tutorial SET completed = 'False' WHERE step = 5;"))
         {
+            play.Do("wait 0.1");
+            Assert.Equal(Play.Shown("Node2").transform.position, Play.Shown("PalmLevelSelection").transform.position);
+            play.Do("click Node1");
+            Assert.NotNull(Play.Shown("PalmLevelSelection"));
+
             play.Do("click Node2", "wait 3", "click Elephant");
+            Assert.Equal("true", Play.Query("select completed from Tutorial where step = 7"));
             play.TapOn("Walker");
             play.Do("wait 1.8");
             Assert.Equal("Tap the crate to collect", Play.Text("TutorialStep5Text"));
@@ -335,6 +341,19 @@ public class JobTests
 
             Assert.Null(Play.Shown("TutorialStep5"));
             Assert.Equal("true", Play.Query("select completed from Tutorial where step = 5"));
+
+            Assert.True(play.Until(() => Play.Shown("Walker") != null, 3));
+            play.Do("click Kamikaze Bee");
+            play.TapOn("Walker");
+            Assert.True(play.Until(() => Play.Shown("GameWinUI") != null, 5));
+            play.Do("wait 0.5");
+            Assert.Equal(Play.Shown("WinNext").transform.position, Play.Shown("PalmGameWin").transform.position);
+
+            play.Do("click WinMap", "wait 1");
+            Assert.Null(Play.Shown("PalmGameWin"));
+            Assert.Equal("true", Play.Query("select completed from Tutorial where step = 8"));
+            Assert.NotNull(Play.Shown("Node3"));
+            Assert.Null(Play.Shown("PalmLevelSelection"));
         }
     }
 

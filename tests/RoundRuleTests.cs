@@ -185,6 +185,28 @@ public class RoundRuleTests
     }
 
     [Fact]
+    public void A_crate_dropped_before_the_first_is_opened_shows_no_pointer_for_the_step_done_and_still_opens()
+    {
+        using (Play play = new Play(Play.Level2("1, 'Walker', 1, 0, 1, 50, 'False'", "2, 'Walker', 1, 0, 1, 50, 'False'", "3, 'Walker', 1, 0, 0, 0, 'False'")
+            + "UPDATE Tutorial SET completed = 'False' WHERE step = 5;"))
+        {
+            play.Do("click Node2", "wait 3", "click Elephant");
+            play.TapOn("Walker");
+            Assert.True(play.Until(() => Play.Shown("Walker") == null, 2));
+            Assert.True(play.Until(() => Play.Shown("Walker") != null, 2));
+            play.Do("click Kamikaze Bee");
+            play.TapOn("Walker");
+            play.Do("wait 0.1");
+            play.TapOn("Crate(Clone)");
+
+            play.Do("wait 1.5");
+            Assert.Null(Play.Shown("TutorialStep5"));
+            play.TapOn("Crate(Clone)");
+            Assert.Equal("500", Play.Text("Coins"));
+        }
+    }
+
+    [Fact]
     public void A_burn_hits_its_enemy_the_given_steps_spread_over_the_given_time_then_goes()
     {
         using (new Play(null, false))
