@@ -151,7 +151,7 @@ public class RoundRuleTests
     }
 
     [Fact]
-    public void A_drum_of_level_2_burns_for_4_seconds_with_its_level_2_smoke()
+    public void A_drum_of_level_2_burns_for_4_seconds_with_its_level_2_smoke_and_the_next_drum_lands_for_the_full_damage()
     {
         using (Play play = new Play(Play.Level2("1, 'Walker', 1, 100, 0, 0, 'False'") + "UPDATE Weapons SET current_level = 2 WHERE name = 'Drum';"))
         {
@@ -163,24 +163,11 @@ public class RoundRuleTests
 
             play.Do("wait 0.6");
             Assert.Null(Play.Find<Drum>());
-        }
-    }
-
-    [Fact]
-    public void Each_drum_of_a_round_lands_for_the_weapons_damage()
-    {
-        using (Play play = new Play(Play.Level2("1, 'Walker', 1, 100, 0, 0, 'False'")))
-        {
-            play.Do("click Node2", "wait 3", "click Drum");
-            play.TapOn("Walker");
-            play.Do("wait 3.5");
-            Assert.Null(Play.Find<Drum>());
-            int health = int.Parse(Play.Text("WalkerHealth"));
 
             play.Do("click Drum");
             play.TapOn("Walker");
             play.Do("wait 0.3");
-            Assert.Equal((health - 20).ToString(), Play.Text("WalkerHealth"));
+            Assert.Equal("66", Play.Text("WalkerHealth"));
         }
     }
 
