@@ -324,7 +324,7 @@ public class JobTests
     [Fact]
     public void J18_the_tutorial_points_at_the_next_level_on_the_map_at_the_first_crate_and_at_the_win_popups_next_button()
     {
-        using (Play play = new Play(Play.Level2("1, 'Walker', 1, 0, 1, 50, 'False'", OneWalker.Replace("1, 'Walker'", "2, 'Walker'")) + "UPDATE Tutorial SET completed = 'False' WHERE step = 5;"))
+        using (Play play = new Play(Play.Level2("1, 'Walker', 1, 0, 1, 50, 'False'", "2, 'Walker', 1, 0, 0, 0, 'False'") + "UPDATE Tutorial SET completed = 'False' WHERE step = 5;"))
         {
             play.Do("wait 0.1");
             Assert.Equal(Play.Shown("Node2").transform.position, Play.Shown("PalmLevelSelection").transform.position);
