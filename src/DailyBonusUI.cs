@@ -228,6 +228,8 @@ public class DailyBonusUI : PopupBase
         if (days == 1) {
             // On day 1 the previous slot would read "Day 0", so the left display is hidden.
             leftDisplay.SetActive(false);
+        } else {
+            leftDisplay.SetActive(true);
         }
         textFields[0].text = "Day " + (days - 1);
         textFields[1].text = "Day " + days;

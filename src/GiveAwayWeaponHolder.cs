@@ -60,7 +60,7 @@ public class GiveAwayWeaponHolder : MonoBehaviour
 
         if (Added != null)
         {
-            Added(gaw.WeaponInstance);
+            Added(gaw != null ? gaw.WeaponInstance : null);
         }
         MainChar.GamePotion += OnMainCharacterKilledHandler;
         MainChar.GameWin += OnMainCharacterKilledHandler;

@@ -127,7 +127,7 @@ public class SoundManager : MonoBehaviour
 		{
 			audioSource.clip = clips[0];
 			audioSource.Play();
-			yield return new WaitForSeconds(clips[0].length);
+			yield return new WaitForSeconds(clips[0].length / audioSource.pitch);
 			audioSource.Stop();
 			audioSource.clip = clips[1];
 		}

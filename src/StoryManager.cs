@@ -137,7 +137,7 @@ public class StoryManager : MonoBehaviour
 
         string myEvent = "Story";
         Dictionary<string, object> parameters = new Dictionary<string, object>();
-        parameters.Add("coins", GameData.Instance.UserLevel);
+        parameters.Add("coins", GameData.Instance.Coins);
         parameters.Add("version", Application.version);
         Analytics.CustomEvent(myEvent, parameters);
 
@@ -155,7 +155,7 @@ public class StoryManager : MonoBehaviour
         Story.CHAPTER_END -= StartChapter;
     }
 
-    void onDestroy ()
+    void OnDestroy ()
     {
         RemoveEvents();
     }

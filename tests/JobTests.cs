@@ -48,6 +48,7 @@ public class JobTests
             play.Do("wait 4");
             Assert.Equal("Level 1", Play.Text("LevelText"));
             Assert.Equal("True", Play.Query("select tutorial_world_1 from GameSettings"));
+            Assert.Null(typeof(Story).GetField("CHAPTER_END", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null));
         }
     }
 
