@@ -5,7 +5,7 @@ using System.Collections.Generic;
 /// <summary>
 /// Raised with the current streak and the items rolled for that day.
 /// </summary>
-public delegate void BonusDaysDataEvent(int playedDays, Dictionary<string, int> rantomItems);
+public delegate void BonusDaysDataEvent(int playedDays, Dictionary<string, int> randomItems);
 /// <summary>
 /// Singleton holding the daily login streak and the timed notification reward state, both kept in
 /// the BonusData table.
@@ -96,7 +96,7 @@ public class BonusDaysData {
 
 					ConsoleApp.Log("first day: " + lastPlayedDate);
 					UpdateDates();
-					UpdatNotificationeDates();
+					UpdateNotificationDates();
 					newDayRegistered = true;
 				}
 				else
@@ -121,7 +121,7 @@ public class BonusDaysData {
 	/// Stamps now as the last notification and schedules the next one notificationSeconds later. At
 	/// 10800 s, a stamp at 12:00:00 gives 15:00:00.
 	/// </summary>
-	public void UpdatNotificationeDates()
+	public void UpdateNotificationDates()
 	{
 
 		// Formatting and parsing back drops fractions of a second, so the time held in memory

@@ -178,15 +178,15 @@ public class EnemyCharacter : MonoBehaviour, IEnemyCharacter
     {
         if (collidingWithMainChar)
         {
-            DisptachToMain(enemy);
+            DispatchToMain(enemy);
         }
         else
         {
-            DisptachToNPC(enemy);
+            DispatchToNPC(enemy);
         }
     }
 
-    protected void DisptachToMain(IEnemyCharacter enemy)
+    protected void DispatchToMain(IEnemyCharacter enemy)
     {
         var player = GameObject.FindGameObjectWithTag("Player");
         if (player != null)
@@ -195,7 +195,7 @@ public class EnemyCharacter : MonoBehaviour, IEnemyCharacter
         }
     }
 
-    protected void DisptachToNPC(IEnemyCharacter enemy)
+    protected void DispatchToNPC(IEnemyCharacter enemy)
     {
         if (npcColliders == null)
         {

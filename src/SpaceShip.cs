@@ -160,11 +160,11 @@ public class SpaceShip : EnemyCharacter
     {
         if (collidingWithMainChar)
         {
-            DisptachToMain(enemy);
+            DispatchToMain(enemy);
         }
         else
         {
-            DisptachToNPC(enemy);
+            DispatchToNPC(enemy);
         }
     }
 

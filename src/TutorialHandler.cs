@@ -461,7 +461,7 @@ public class TutorialHandler : MonoBehaviour
 		}
 	}
 
-	void OsounDestroy()
+	void OnDestroy()
 	{
 		PauseUI.REPLAY -= OnGameRaplayHandler;
 		PauseUI.SHOW_MAIN_MENU -= OnShowMainMenuHandler;

@@ -79,7 +79,7 @@ public class DataRuleTests
 
             Assert.Single(bonus.GetNotificationRewards());
 
-            bonus.UpdatNotificationeDates();
+            bonus.UpdateNotificationDates();
             Assert.Equal(bonus.LastNotificationDateTime.AddSeconds(10800), bonus.NextNotificationTime);
             Assert.Equal(bonus.LastNotificationDateTime.ToString("yyyy-MM-dd HH:mm:ss"), Play.Query("select last_notification from BonusData"));
 
