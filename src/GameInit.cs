@@ -42,9 +42,9 @@ public class GameInit : MonoBehaviour
     {
         _frontAnimator = _frontArmatureComponent.armature.animation;
         _backAnimator = _houseArmatureComponent.armature.animation;
-        if (!_frontArmatureComponent.HasEventListener("loopComplete"))
+        if (!_frontArmatureComponent.HasEventListener(EventObject.LOOP_COMPLETE))
         {
-            _frontArmatureComponent.AddEventListener("loopComplete", AnimationEventHandler);
+            _frontArmatureComponent.AddEventListener(EventObject.LOOP_COMPLETE, AnimationEventHandler);
         }
 
         _frontAnimator.Play(normal);

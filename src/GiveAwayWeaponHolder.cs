@@ -43,7 +43,7 @@ public class GiveAwayWeaponHolder : MonoBehaviour
         {
             animator = _armatureComponent.armature.animation;
             animator.Play("Appear");
-            _armatureComponent.AddEventListener("loopComplete", AnimationEventHandler);
+            _armatureComponent.AddEventListener(EventObject.LOOP_COMPLETE, AnimationEventHandler);
         }
 
         if (this.gaw != null)
@@ -179,7 +179,7 @@ public class GiveAwayWeaponHolder : MonoBehaviour
 
         if (_armatureComponent != null)
         {
-            _armatureComponent.RemoveEventListener("loopComplete", AnimationEventHandler);
+            _armatureComponent.RemoveEventListener(EventObject.LOOP_COMPLETE, AnimationEventHandler);
         }
     }
 }

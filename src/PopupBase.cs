@@ -123,7 +123,7 @@ public class PopupBase : MonoBehaviour
     {
         switch (type)
         {
-            case "loopComplete":
+            case EventObject.LOOP_COMPLETE:
                 // play status static
                 if (eventObject.animationState.name == this.openingState)
                 {
@@ -192,9 +192,9 @@ public class PopupBase : MonoBehaviour
             
             animator = _armatureComponent.armature.animation;
             
-            if (!_armatureComponent.HasEventListener("loopComplete"))
+            if (!_armatureComponent.HasEventListener(EventObject.LOOP_COMPLETE))
             {
-                _armatureComponent.AddEventListener("loopComplete", AnimationEventHandler);
+                _armatureComponent.AddEventListener(EventObject.LOOP_COMPLETE, AnimationEventHandler);
             }
             
 	        PlayState(this.openingState);
@@ -378,7 +378,7 @@ public class PopupBase : MonoBehaviour
     {
         if (_armatureComponent != null)
         {
-            _armatureComponent.RemoveEventListener("loopComplete", AnimationEventHandler);
+            _armatureComponent.RemoveEventListener(EventObject.LOOP_COMPLETE, AnimationEventHandler);
         }
     }
 

@@ -114,9 +114,9 @@ public class SpaceShip : EnemyCharacter
             var obj = (GameObject)Instantiate(Bullet, transform.position, Quaternion.identity);
             _armatureComponentMisile = obj.GetComponentInChildren<UnityArmatureComponent>();
             animatorMisile = _armatureComponentMisile.armature.animation;
-            if (!_armatureComponentMisile.HasEventListener("loopComplete"))
+            if (!_armatureComponentMisile.HasEventListener(EventObject.LOOP_COMPLETE))
             {
-                _armatureComponentMisile.AddEventListener("loopComplete", AnimationEventHandler);
+                _armatureComponentMisile.AddEventListener(EventObject.LOOP_COMPLETE, AnimationEventHandler);
             }
             obj.name = "EnemyBullet";
             animatorMisile.Play("Fall", 1);
@@ -246,9 +246,9 @@ public class SpaceShip : EnemyCharacter
                     blastAnim.Initialize("Blast2", null);
                     blastAnim.transform.parent = null;
                 }
-                if (!_armatureComponent.HasEventListener("loopComplete"))
+                if (!_armatureComponent.HasEventListener(EventObject.LOOP_COMPLETE))
                 {
-                    _armatureComponent.AddEventListener("loopComplete", AnimationEventHandler);
+                    _armatureComponent.AddEventListener(EventObject.LOOP_COMPLETE, AnimationEventHandler);
                 }
 
                 animator.Play(blastState, 1);
