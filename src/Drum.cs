@@ -260,6 +260,6 @@ public class Drum : Bullet
 
     public override string ToString()
     {
-        return string.Format("Drum");
+        return "Drum";
     }
 }

@@ -128,6 +128,6 @@ public class Elephant : Bullet
 
     public override string ToString()
     {
-        return string.Format("Elephant");
+        return "Elephant";
     }
 }

@@ -53,7 +53,7 @@ public class FireArms : MonoBehaviour
         HudUI.GAME_PAUSED += new HudUIEvent(OnGamePausedHandler);
         PauseUI.GAME_UN_PAUSED += new PauseUIEvent(OnGameUnPausedHandler);
         // Example: total_time 3 and steps 6 give a 0.5 s interval and six hits.
-        interval = (float)totalTime / (float)totalSteps;
+        interval = (float)totalTime / totalSteps;
         print("totalTime " + totalTime + ", totalSteps: " + totalSteps + ", interval: " + interval+", damage: "+weapon.Damage+", current level: "+weapon.CurrentLevel);
         base.StartCoroutine("DecreaseHealth");
     }
@@ -96,7 +96,7 @@ public class FireArms : MonoBehaviour
 
     public override string ToString()
     {
-        return string.Format("FireArms");
+        return "FireArms";
     }
 
     private void OnDestroy()

@@ -62,6 +62,6 @@ public class FlyBombBlast : MonoBehaviour {
 
     public override string ToString()
     {
-        return string.Format("FlyBombCharacter");
+        return "FlyBombCharacter";
     }
 }

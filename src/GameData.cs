@@ -105,12 +105,8 @@ public sealed class GameData {
 	/// the text bool.ToString writes in the setters, which Convert.ToBoolean reads back.
 	/// </summary>
 	public void Initialize() {
-		string query;
-		DataTable settings;
-		string table;
-		table = tableName;
-		query = "select * from " + table;
-		settings = Database.ExecuteQuery(query);
+		string query = "select * from " + tableName;
+		DataTable settings = Database.ExecuteQuery(query);
 		List<DataRow> rows = settings.Rows;
 
 		foreach (DataRow row in rows) {
@@ -288,8 +284,7 @@ public sealed class GameData {
 	/// Returns the killed count of the first matching row, or 0 when the key has no row.
 	/// </summary>
 	public int GetKilledCountByKey(string key) {
-		string table;
-		table = "Objectives";
+		string table = "Objectives";
 		string query = "select killed from " + table + " where key = '" + EscapeSql(key) + "'";
 		DataTable characters = Database.ExecuteQuery(query);
 		List<DataRow> rows = characters.Rows;

@@ -143,7 +143,7 @@ public class GameInit : MonoBehaviour
     {
         var player = GameObject.FindGameObjectWithTag("Player");
         print("starting round with player " + (player == null));
-        var m = (MainChar)Instantiate(mainChar);
+        var m = Instantiate(mainChar);
         m.gameInit = this;
         m.Initialize();
     }

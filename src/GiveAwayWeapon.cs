@@ -30,7 +30,7 @@ public class GiveAwayWeapon : MonoBehaviour
 
     public override string ToString()
     {
-        return string.Format(this.gameObject.name.ToString());
+        return this.gameObject.name;
     }
 
     public void Initialize(string paramName, int count, GiveAwayWeaponHolder parentRef, HudUI hudUI)
@@ -57,8 +57,7 @@ public class GiveAwayWeapon : MonoBehaviour
         {
             CallBackScript pooledItem = MessagePool.Instance.GetPooledObject();
             pooledItem.transform.position = transform.position;
-            int coinswon = count;
-            coinswon = (RootUI.cleared == true ? coinswon / GameData.Instance.ReplayCoinsDevider : coinswon);
+            int coinswon = RootUI.cleared ? count / GameData.Instance.ReplayCoinsDevider : count;
             string coinstr = coinswon.ToString();
 
             pooledItem.Tween(coinstr);
@@ -93,8 +92,7 @@ public class GiveAwayWeapon : MonoBehaviour
         else
         {
             var table = "Weapons";
-            var query = string.Empty;
-            query = "select * from " + table;
+            var query = "select * from " + table;
             var dt = GameData.Instance.Database.ExecuteQuery(query);
             var x = dt.Rows;
             var countFromDb = 0;
@@ -130,7 +128,7 @@ public class GiveAwayWeapon : MonoBehaviour
         set
         {
             spriteRend.enabled = value;
-            if (value == true)
+            if (value)
             {
                 if (name == "Health" || name == "Coin" || name == "Potions")
                 {

@@ -66,7 +66,6 @@ public class GiveAwayWeaponHolder : MonoBehaviour
         MainChar.GameWin += OnMainCharacterKilledHandler;
         MainChar.GameLose += OnMainCharacterKilledHandler;
 
-        tutorial = null;
         tutorial = TutorialHandler.Instance.GetUnfinishedTutorialById(5);
         if (tutorial != null)
         {

@@ -93,7 +93,7 @@ public class KamikazeBee : Bullet
 
     public override string ToString()
     {
-        return string.Format("Kamikaze Bee");
+        return "Kamikaze Bee";
     }
 }
 public delegate void KamakazeBeeEvents(List<GameObject> enemies);

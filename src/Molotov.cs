@@ -56,7 +56,7 @@ public class Molotov : KamikazeBee
 
     public override string ToString()
     {
-        return string.Format("Moltov");
+        return "Moltov";
     }
 
     /// <summary>

@@ -144,7 +144,7 @@ public class Penguin : Bullet
 
     public override string ToString()
     {
-        return string.Format("Penguin");
+        return "Penguin";
     }
 
     protected override void OnDestroy()

@@ -63,7 +63,7 @@ public class SpaceShip : EnemyCharacter
         }
         else
         {
-            var goingBackChance = Random.Range(0, 5) % 5;
+            var goingBackChance = Random.Range(0, 5);
             if (goingBackChance == 0)
             {
                 speed = backSpeed;
@@ -92,8 +92,7 @@ public class SpaceShip : EnemyCharacter
                 SFXManager.Instance.PlaySound(attackSound);
             }
             animator.Play(attackState, 1);
-            var cord = new Vector2();
-            cord = mainCharPos;
+            var cord = mainCharPos;
             cord.y += 1;
             cord.x += 1;
 
@@ -102,16 +101,16 @@ public class SpaceShip : EnemyCharacter
             {
                 if (npcColliders == null)
                 {
-                    npcColliders = new System.Collections.Generic.List<INPCCharacter>();
+                    npcColliders = new List<INPCCharacter>();
                 }
                 npcColliders.Add(closest.GetComponent<INPCCharacter>());
                 collidingWithMainChar = false;
-                cord = (Vector2)closest.transform.position;
+                cord = closest.transform.position;
             }
             else
                 collidingWithMainChar = true;
 
-            var obj = (GameObject)Instantiate(Bullet, transform.position, Quaternion.identity);
+            var obj = Instantiate(Bullet, transform.position, Quaternion.identity);
             _armatureComponentMisile = obj.GetComponentInChildren<UnityArmatureComponent>();
             animatorMisile = _armatureComponentMisile.armature.animation;
             if (!_armatureComponentMisile.HasEventListener(EventObject.LOOP_COMPLETE))

@@ -32,7 +32,7 @@ public class StoneHard : Gunner
     }
     else
     {
-      var goingBackChance = UnityEngine.Random.Range(0, 5) % 5;
+      var goingBackChance = UnityEngine.Random.Range(0, 5);
       if (goingBackChance == 0)
       {
         speed = backSpeed;

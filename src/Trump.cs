@@ -21,16 +21,15 @@ public class Trump : DrillerCarShieldedCharacter
         if (refrenceEnemy != null)
         {
           EnemyManager.Instance.sortingOrder++;
-          var enemy = (EnemyCharacter)Instantiate(refrenceEnemy, transform.position, Quaternion.identity);
+          var enemy = Instantiate(refrenceEnemy, transform.position, Quaternion.identity);
           enemy.gameObject.name = refrenceEnemy.name;
-          var Health = (double)0;
-          enemy.Create(0, 0, Health, string.Empty, true);
+          enemy.Create(0, 0, 0, string.Empty, true);
           enemy.transform.parent = transform.parent;
 
           EnemyManager.Instance.sortingOrder++;
-          var enemy2 = (EnemyCharacter)Instantiate(refrenceEnemy, transform.position, Quaternion.identity);
+          var enemy2 = Instantiate(refrenceEnemy, transform.position, Quaternion.identity);
           enemy2.gameObject.name = refrenceEnemy.name;
-          enemy2.Create(0, 0, Health, "V2_", true);
+          enemy2.Create(0, 0, 0, "V2_", true);
           enemy2.transform.DOScale(0.5f, 0.1f);
           enemy2.transform.parent = transform.parent;
           enemy2.transform.DOMoveX(transform.position.x + 1, 0.25f);

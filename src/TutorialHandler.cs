@@ -115,7 +115,6 @@ public class TutorialHandler : MonoBehaviour
 				return true;
 			}
 
-			bool _isCompleted = true;
 			if(Tutorials != null && Tutorials.Count >0)
 			{
 
@@ -128,7 +127,7 @@ public class TutorialHandler : MonoBehaviour
 				}
 			}
 			
-			return _isCompleted;
+			return true;
 		}
 	}
 
