@@ -72,8 +72,8 @@ public class BonusDaysData {
 			
             string query = "select * from BonusData";
 
-			DataTable rotationData = GameData.Instance.Database.ExecuteQuery(query);
-			List<DataRow> rows = rotationData.Rows;
+			DataTable bonusData = GameData.Instance.Database.ExecuteQuery(query);
+			List<DataRow> rows = bonusData.Rows;
 			foreach (DataRow row in rows)
 			{	
 				object lastPlayedDateTmp = row["last_played"];
@@ -166,13 +166,13 @@ public class BonusDaysData {
 
 				int randomIndex = UnityEngine.Random.Range(0, tmpData.Keys.Count);
 				int tempCounter = 0;
-				foreach(KeyValuePair<string, object> dialog in tmpData)
+				foreach(KeyValuePair<string, object> reward in tmpData)
 				{
 					// rewards
-					if(randomIndex == tempCounter && !tmpDictItems.ContainsKey(dialog.Key))
+					if(randomIndex == tempCounter && !tmpDictItems.ContainsKey(reward.Key))
 					{
-						int value = Convert.ToInt32(dialog.Value);
-						if(dialog.Key == "Coins"){
+						int value = Convert.ToInt32(reward.Value);
+						if(reward.Key == "Coins"){
 							// The upper bound is exclusive: a coin value of 200 yields 150 to 199,
 							// and other items yield 1 to value minus 1.
 							value = UnityEngine.Random.Range(value - 50, value);
@@ -181,7 +181,7 @@ public class BonusDaysData {
 						{
 							value = UnityEngine.Random.Range(1, value);    
 						}
-						tmpDictItems.Add(dialog.Key, value);
+						tmpDictItems.Add(reward.Key, value);
 						break;
 					}
 					tempCounter++;
@@ -214,15 +214,15 @@ public class BonusDaysData {
 				ConsoleApp.Log("---------------------------" + tmpData.Keys.Count);
 				int randomIndex = UnityEngine.Random.Range(0, tmpData.Keys.Count);
 				int tempCounter = 0;
-				foreach(KeyValuePair<string, object> dialog in tmpData)
+				foreach(KeyValuePair<string, object> reward in tmpData)
 				{
-					ConsoleApp.Log("randomIndex: " + randomIndex + "key = "+ dialog.Key +", value: "+ dialog.Value +", tempCounter: " + tempCounter); 
+					ConsoleApp.Log("randomIndex: " + randomIndex + "key = "+ reward.Key +", value: "+ reward.Value +", tempCounter: " + tempCounter); 
 
 					// rewards
-					if(randomIndex == tempCounter && !tmpDictItems.ContainsKey(dialog.Key))
+					if(randomIndex == tempCounter && !tmpDictItems.ContainsKey(reward.Key))
 					{
-						int value = Convert.ToInt32(dialog.Value);
-						if(dialog.Key == "Coins"){
+						int value = Convert.ToInt32(reward.Value);
+						if(reward.Key == "Coins"){
 							value = UnityEngine.Random.Range(value - 50, value);
 						}
 						else
@@ -230,7 +230,7 @@ public class BonusDaysData {
 							value = UnityEngine.Random.Range(1, value);    
 						}
 							
-						tmpDictItems.Add(dialog.Key, value);
+						tmpDictItems.Add(reward.Key, value);
 						break;
 					}
 					tempCounter++;

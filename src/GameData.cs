@@ -286,8 +286,8 @@ public sealed class GameData {
 	public int GetKilledCountByKey(string key) {
 		string table = "Objectives";
 		string query = "select killed from " + table + " where key = '" + EscapeSql(key) + "'";
-		DataTable characters = Database.ExecuteQuery(query);
-		List<DataRow> rows = characters.Rows;
+		DataTable objectives = Database.ExecuteQuery(query);
+		List<DataRow> rows = objectives.Rows;
 		foreach (DataRow row in rows) {
 			return int.Parse(row["killed"].ToString());
 		}

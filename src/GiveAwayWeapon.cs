@@ -94,9 +94,9 @@ public class GiveAwayWeapon : MonoBehaviour
             var table = "Weapons";
             var query = "select * from " + table;
             var dt = GameData.Instance.Database.ExecuteQuery(query);
-            var x = dt.Rows;
+            var rows = dt.Rows;
             var countFromDb = 0;
-            foreach (var row in x)
+            foreach (var row in rows)
             {
                 if (row["name"].ToString().Equals(paramName))
                 {

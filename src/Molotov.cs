@@ -13,9 +13,9 @@ public class Molotov : KamikazeBee
     {
         if (transform.position.y < -1f)
         {
-            GameObject tutoObj = TapObjectPool.Instance.GetPooledObject();
-            tutoObj.SetActive(true);
-            tutoObj.transform.position = this.transform.position;
+            GameObject splash = TapObjectPool.Instance.GetPooledObject();
+            splash.SetActive(true);
+            splash.transform.position = this.transform.position;
             // Destroy is deferred to the end of the frame, so the sound in KillMe still plays.
             KillMe();
         }
@@ -37,10 +37,10 @@ public class Molotov : KamikazeBee
             IEnemyCharacter enemy = otherColliders[index].GetComponent<IEnemyCharacter>();
             if (enemy != null && enemy.Id != 12)
             {
-                GameObject gg = Instantiate(arm, Vector3.zero, Quaternion.identity);
-                gg.transform.SetParent(otherColliders[index].transform, false);
-                FireArms fa = gg.GetComponent<FireArms>();
-                fa.Initialize(weaponRef, enemy);
+                GameObject armObj = Instantiate(arm, Vector3.zero, Quaternion.identity);
+                armObj.transform.SetParent(otherColliders[index].transform, false);
+                FireArms fireArms = armObj.GetComponent<FireArms>();
+                fireArms.Initialize(weaponRef, enemy);
             }
         }
     }

@@ -86,12 +86,12 @@ public class Penguin : Bullet
         {
             Vector2 feetPosition = this.transform.position;
 
-            ArmatureComponentRemoveScript f = Instantiate(feetObject, feetPosition, Quaternion.identity);
-            if (f != null)
+            ArmatureComponentRemoveScript feet = Instantiate(feetObject, feetPosition, Quaternion.identity);
+            if (feet != null)
             {
                 // As a child, the feet move with the penguin and are destroyed with it.
-                f.transform.SetParent(this.transform);
-                f.Initialize(DefaultState);
+                feet.transform.SetParent(this.transform);
+                feet.Initialize(DefaultState);
             }
         }
     }
@@ -149,11 +149,11 @@ public class Penguin : Bullet
 
     protected override void OnDestroy()
     {
-        UnityEngine.Object[] ss = FindObjectsOfType(typeof(Penguin));
+        UnityEngine.Object[] penguins = FindObjectsOfType(typeof(Penguin));
 
         // The stop sound and unfreeze fire only when no Penguin is found, so overlapping penguins
         // keep the freeze until none remain.
-        if (ss != null && ss.Length < 1)
+        if (penguins != null && penguins.Length < 1)
         {
             if (soundSlowMotionStop != null)
             {
