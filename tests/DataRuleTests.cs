@@ -13,7 +13,7 @@ public class DataRuleTests
     const string PastTutorial = "UPDATE GameSettings SET tutorial_world_1 = 'True';";
 
     [Fact]
-    public void J1_settings_changed_in_the_popup_and_the_wallet_are_stored_and_applied_on_the_next_start()
+    public void Settings_changed_in_the_popup_and_the_wallet_are_stored_and_applied_on_the_next_start()
     {
         using (Play play = new Play(Play.Level2()))
         {
@@ -68,7 +68,7 @@ public class DataRuleTests
     }
 
     [Fact]
-    public void J3_notification_rewards_roll_from_the_level_data_and_the_next_one_is_due_after_the_wait()
+    public void Notification_rewards_roll_from_the_level_data_and_the_next_one_is_due_after_the_wait()
     {
         using (new Play(null, false))
         {
@@ -108,7 +108,7 @@ public class DataRuleTests
     }
 
     [Fact]
-    public void J20_the_games_log_lines_reach_standard_output()
+    public void The_games_log_lines_reach_standard_output()
     {
         StringWriter output = new StringWriter();
         TextWriter console = Console.Out;

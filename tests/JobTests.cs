@@ -12,7 +12,7 @@ public class JobTests
     const string OneWalker = "1, 'Walker', 1, 0, 0, 0, 'False'";
 
     [Fact]
-    public void J2_a_new_day_shows_the_daily_bonus_and_claim_credits_its_rewards()
+    public void A_new_day_shows_the_daily_bonus_and_claim_credits_its_rewards()
     {
         string yesterday = DateTime.Now.AddDays(-1).ToString("yyyy-MM-dd");
         using (Play play = new Play(Play.Level2() + "UPDATE BonusData SET successive_played_days = 2, last_played = '" + yesterday + "', last_notification = '" + yesterday + " 08:00:00'"))
@@ -34,7 +34,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J4_a_new_player_sees_the_story_chapters_then_level_1_starts()
+    public void A_new_player_sees_the_story_chapters_then_level_1_starts()
     {
         using (Play play = new Play())
         {
@@ -53,7 +53,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J5_the_map_shows_locks_and_stars_and_an_open_node_starts_its_level()
+    public void The_map_shows_locks_and_stars_and_an_open_node_starts_its_level()
     {
         using (Play play = new Play(Play.Level2(OneWalker)))
         {
@@ -73,7 +73,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J6_a_round_starts_with_the_hud_the_main_character_and_the_front_animation()
+    public void A_round_starts_with_the_hud_the_main_character_and_the_front_animation()
     {
         using (Play play = new Play(Play.Level2(OneWalker)))
         {
@@ -87,7 +87,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J7_enemies_walk_to_the_house_and_hurt_the_main_character()
+    public void Enemies_walk_to_the_house_and_hurt_the_main_character()
     {
         using (Play play = new Play(Play.Level2(OneWalker)))
         {
@@ -103,7 +103,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J8_the_final_wave_banner_shows_before_the_last_wave_and_closes_by_itself()
+    public void The_final_wave_banner_shows_before_the_last_wave_and_closes_by_itself()
     {
         using (Play play = new Play(Play.Level2(OneWalker, "2, 'Walker', 1, 0, 0, 0, 'False'")))
         {
@@ -125,7 +125,7 @@ public class JobTests
     [InlineData("Moltov")]
     [InlineData("Drum")]
     [InlineData("Elephant")]
-    public void J9_a_weapon_dropped_on_an_enemy_hurts_it_and_one_fewer_is_left(string weapon)
+    public void A_weapon_dropped_on_an_enemy_hurts_it_and_one_fewer_is_left(string weapon)
     {
         using (Play play = new Play(Play.Level2("1, 'Walker', 1, 100, 0, 0, 'False'")))
         {
@@ -140,7 +140,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J9_a_penguin_slows_the_enemies_and_the_music_until_it_rolls_away()
+    public void A_penguin_slows_the_enemies_and_the_music_until_it_rolls_away()
     {
         using (Play play = new Play(Play.Level2("1, 'Walker', 1, 100, 0, 0, 'False'")))
         {
@@ -158,7 +158,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J10_a_killed_enemy_drops_its_loot_and_a_tap_collects_it()
+    public void A_killed_enemy_drops_its_loot_and_a_tap_collects_it()
     {
         using (Play play = new Play(Play.Level2("1, 'Walker', 1, 0, 1, 50, 'False'", "2, 'Walker', 1, 0, 0, 0, 'False'")))
         {
@@ -175,7 +175,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J11_at_zero_health_the_continue_popup_revives_for_a_potion()
+    public void At_zero_health_the_continue_popup_revives_for_a_potion()
     {
         using (Play play = new Play(Play.Level2("1, 'Walker', 3, 0, 0, 0, 'False'")))
         {
@@ -194,7 +194,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J12_when_the_countdown_runs_out_the_lose_popup_opens_and_nothing_is_stored()
+    public void When_the_countdown_runs_out_the_lose_popup_opens_and_nothing_is_stored()
     {
         using (Play play = new Play(Play.Level2("1, 'Walker', 3, 0, 0, 0, 'False'")))
         {
@@ -215,7 +215,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J13_a_won_round_stores_the_clear_opens_the_next_level_and_the_ad_doubles_the_coins()
+    public void A_won_round_stores_the_clear_opens_the_next_level_and_the_ad_doubles_the_coins()
     {
         using (Play play = new Play(Play.Level2("1, 'Walker', 1, 0, 1, 50, 'False'")))
         {
@@ -241,7 +241,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J14_pause_halts_the_round_and_resume_goes_on()
+    public void Pause_halts_the_round_and_resume_goes_on()
     {
         using (Play play = new Play(Play.Level2(OneWalker)))
         {
@@ -258,7 +258,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J15_the_shop_opens_from_the_map_and_for_a_continue_short_of_potions_and_its_store_answers_unpaid()
+    public void The_shop_opens_from_the_map_and_for_a_continue_short_of_potions_and_its_store_answers_unpaid()
     {
         using (Play play = new Play(Play.Level2("1, 'Walker', 3, 0, 0, 0, 'False'") + "UPDATE GameSettings SET potions = 0;"))
         {
@@ -288,7 +288,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J16_removing_an_equipped_card_frees_its_slot_but_the_shotgun_stays()
+    public void Removing_an_equipped_card_frees_its_slot_but_the_shotgun_stays()
     {
         using (Play play = new Play(Play.Level2()))
         {
@@ -305,7 +305,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J17_finding_a_helper_shows_its_card_while_the_round_waits_and_stores_it()
+    public void Finding_a_helper_shows_its_card_while_the_round_waits_and_stores_it()
     {
         using (Play play = new Play(Play.Level2("1, 'Walker', 1, 0, 9, 1, 'False'", "2, 'Walker', 1, 0, 0, 0, 'False'")))
         {
@@ -323,7 +323,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J18_the_tutorial_points_at_the_next_level_on_the_map_at_the_first_crate_and_at_the_win_popups_next_button()
+    public void The_tutorial_points_at_the_next_level_on_the_map_at_the_first_crate_and_at_the_win_popups_next_button()
     {
         using (Play play = new Play(Play.Level2("1, 'Walker', 1, 0, 1, 50, 'False'", "2, 'Walker', 1, 0, 0, 0, 'False'") + "UPDATE Tutorial SET completed = 'False' WHERE step = 5;"))
         {
@@ -359,7 +359,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J19_the_music_follows_the_screen_and_buttons_sound_a_tap()
+    public void The_music_follows_the_screen_and_buttons_sound_a_tap()
     {
         using (Play play = new Play(Play.Level2(OneWalker)))
         {
