@@ -30,8 +30,6 @@ public class EquipmentHandler : MonoBehaviour
 
     private void OnUnEquipHandler(string weaponName)
     {
-        // Read fresh, as DailyBonusUI.Claim does: the weapons may not be loaded yet on the map.
-        WeaponsManager.Instance.ParseData();
         Weapon weapon = WeaponsManager.Instance.GetWeaponByName(weaponName);
 
         Dictionary<int, int> slots = GameData.Instance.shopSelectedItems;
